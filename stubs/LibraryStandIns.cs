@@ -1,0 +1,10 @@
+// Part of the engine stand-in's host API: clears the library stand-ins' static state when the host resets the engine.
+namespace UnityEngine
+{
+	internal static class LibraryStandIns
+	{
+		internal static void Reset()
+		{
+		}
+	}
+}
