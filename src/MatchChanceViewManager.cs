@@ -180,7 +180,7 @@ public class MatchChanceViewManager : MonoSingleton<MatchChanceViewManager>
 							{ "shootingSpeed", shootingSpeed },
 							{ "activeTeamScore", MatchStateController.Instance.ActiveTeamScore },
 							{ "passiveTeamScore", MatchStateController.Instance.PassiveTeamScore }
-						}, MatchChanceManager.Instance.GoalAreaScoredIn == Card.Location.Bottom
+						}, MatchChanceManager.Instance.GoalAreaScoredIn == GoalTrigger.GoalArea.Bottom
 						? UIBasicSprite.Flip.Nothing : UIBasicSprite.Flip.Horizontally);
 				}
 				break;

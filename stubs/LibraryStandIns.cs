@@ -5,6 +5,13 @@ namespace UnityEngine
 	{
 		internal static void Reset()
 		{
+			Parse.ParseStandIn.Reset();
+			DarkTonic.MasterAudio.MasterAudio.ResetStandIn();
+			global::Everyplay.ResetStandIn();
+			UIButton.current = null;
+			UIProgressBar.current = null;
+			UIInput.current = null;
+			UITweener.current = null;
 		}
 	}
 }

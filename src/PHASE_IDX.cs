@@ -1,0 +1,19 @@
+/// <summary>
+/// The recorded phases of the blob simulator, in the order of MatchSimulator.m_phases. The six
+/// midfield phases stay consecutive: the simulator picks MIDFIELDATTACK1 plus 0..5.
+/// </summary>
+public enum PHASE_IDX
+{
+	PHASE_IDX_WALKONPITCH,
+	PHASE_IDX_KICKOFF_ATTACK,
+	PHASE_IDX_MIDFIELDATTACK1,
+	PHASE_IDX_MIDFIELDATTACK2,
+	PHASE_IDX_MIDFIELDATTACK3,
+	PHASE_IDX_MIDFIELDATTACK4,
+	PHASE_IDX_MIDFIELDATTACK5,
+	PHASE_IDX_MIDFIELDATTACK6,
+	PHASE_IDX_THIRDZONEATTACK,
+	PHASE_IDX_CENTRALATTACK,
+	PHASE_IDX_COUNTERATTACK,
+	PHASE_IDX_MATCHEND
+}

@@ -1,0 +1,6 @@
+/// <summary>What the stadium scoreboard replays.</summary>
+public enum ScoreboardEvent
+{
+	Goal,
+	HotShot
+}

@@ -1,0 +1,295 @@
+// Plain stand-in of the Unity engine: Object (Unity null rules), GameObject, Component, Behaviour, MonoBehaviour, Transform, attributes.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+#pragma warning disable CS0660, CS0661
+	public class Object
+	{
+		static int s_nextId;
+		[NonSerialized] internal bool m_destroyed;
+		[NonSerialized] internal int m_id = ++s_nextId;
+		[NonSerialized] string m_name = "";
+
+		public virtual string name { get { return m_name; } set { m_name = value; } }
+		public int GetInstanceID() => m_id;
+		public override string ToString() => $"{name} ({GetType().FullName})";
+
+		internal static bool IsNull(Object o) => ReferenceEquals(o, null) || o.m_destroyed;
+		public static implicit operator bool(Object o) => !IsNull(o);
+		public static bool operator ==(Object a, Object b) { bool an = IsNull(a), bn = IsNull(b); return an || bn ? an && bn : ReferenceEquals(a, b); }
+		public static bool operator !=(Object a, Object b) => !(a == b);
+
+		public static void Destroy(Object obj) => EngineHost.ScheduleDestroy(obj, 0);
+		public static void Destroy(Object obj, float t) => EngineHost.ScheduleDestroy(obj, t);
+		public static void DestroyImmediate(Object obj) => EngineHost.DestroyNow(obj);
+		public static void DontDestroyOnLoad(Object obj)
+		{
+			GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
+			if (go != null) go.transform.root.gameObject.m_dontDestroy = true;
+		}
+
+		public static Object Instantiate(Object original) => EngineHost.Clone(original, null, false, null, null);
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => EngineHost.Clone(original, null, true, position, rotation);
+		public static T Instantiate<T>(T original) where T : Object => (T)EngineHost.Clone(original, null, false, null, null);
+		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)EngineHost.Clone(original, parent, false, null, null);
+		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)EngineHost.Clone(original, parent, worldPositionStays, null, null);
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)EngineHost.Clone(original, null, true, position, rotation);
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)EngineHost.Clone(original, parent, true, position, rotation);
+
+		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
+		public static Object FindObjectOfType(Type type) { foreach (Object o in EngineHost.FindAll(type)) return o; return null; }
+		public static T[] FindObjectsOfType<T>() where T : Object { List<T> l = new List<T>(); foreach (Object o in EngineHost.FindAll(typeof(T))) l.Add((T)o); return l.ToArray(); }
+		public static Object[] FindObjectsOfType(Type type) => new List<Object>(EngineHost.FindAll(type)).ToArray();
+
+		// Copy of a non-scene object (material, texture, clip ...) for Instantiate.
+		internal virtual Object CloneAsset()
+		{
+			Object o = (Object)MemberwiseClone();
+			o.m_id = ++s_nextId;
+			o.name = name + "(Clone)";
+			return o;
+		}
+	}
+#pragma warning restore CS0660, CS0661
+
+	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+
+	public sealed class GameObject : Object
+	{
+		[NonSerialized] internal readonly List<Component> m_components = new List<Component>();
+		[NonSerialized] internal bool m_activeSelf = true, m_isAsset, m_dontDestroy;
+		public string tag { get; set; } = "Untagged";
+		public int layer { get; set; }
+
+		public GameObject() : this("New Game Object") { }
+		public GameObject(string name) : this(name, true) { }
+		public GameObject(string name, params Type[] components) : this(name, true) { foreach (Type t in components) AddComponent(t); }
+		internal GameObject(string name, bool register)
+		{
+			this.name = name;
+			Transform t = new Transform();
+			t.m_gameObject = this;
+			m_components.Add(t);
+			if (register) EngineHost.s_objects.Add(this);
+		}
+
+		public Transform transform => (Transform)m_components[0];
+		public GameObject gameObject => this;
+		public bool activeSelf => m_activeSelf;
+		public bool activeInHierarchy => m_activeSelf && !m_isAsset && !m_destroyed && (transform.m_parent == null || transform.m_parent.gameObject.activeInHierarchy);
+		public void SetActive(bool value)
+		{
+			if (value != m_activeSelf) EngineHost.ChangeActive(this, () => m_activeSelf = value);
+		}
+		public bool CompareTag(string t) => tag == t;
+
+		public T AddComponent<T>() where T : Component => (T)EngineHost.Add(this, typeof(T), null);
+		public Component AddComponent(Type type) => EngineHost.Add(this, type, null);
+		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+		public Component GetComponent(Type type) { foreach (Component c in m_components) if (type.IsInstanceOfType(c)) return c; return null; }
+		public T[] GetComponents<T>() { List<T> l = new List<T>(); foreach (Component c in m_components) if (c is T t) l.Add(t); return l.ToArray(); }
+		public T GetComponentInChildren<T>(bool includeInactive = false) { T[] all = GetComponentsInChildren<T>(includeInactive); return all.Length > 0 ? all[0] : default; }
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+		{
+			List<T> l = new List<T>();
+			foreach (GameObject g in EngineHost.Subtree(this))
+				if (includeInactive || g.activeInHierarchy) foreach (Component c in g.m_components) if (c is T t) l.Add(t);
+			return l.ToArray();
+		}
+		public T GetComponentInParent<T>()
+		{
+			for (Transform p = transform; p != null; p = p.m_parent)
+				if (p.gameObject.activeInHierarchy) foreach (Component c in p.gameObject.m_components) if (c is T t) return t;
+			return default;
+		}
+
+		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => EngineHost.SendMessage(this, methodName, value);
+		public static GameObject Find(string name) { foreach (GameObject g in EngineHost.s_objects) if (g.name == name && g.activeInHierarchy) return g; return null; }
+		public static GameObject FindWithTag(string tag) { GameObject[] all = FindGameObjectsWithTag(tag); return all.Length > 0 ? all[0] : null; }
+		public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
+		public static GameObject[] FindGameObjectsWithTag(string tag) => EngineHost.s_objects.FindAll(g => g.tag == tag && g.activeInHierarchy).ToArray();
+	}
+
+	public class Component : Object
+	{
+		[NonSerialized] internal GameObject m_gameObject;
+		public GameObject gameObject => m_gameObject;
+		public Transform transform => m_gameObject?.transform;
+		public override string name { get { return m_gameObject?.name; } set { m_gameObject.name = value; } }
+		public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
+		public bool CompareTag(string t) => m_gameObject.CompareTag(t);
+		public T GetComponent<T>() => m_gameObject.GetComponent<T>();
+		public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
+		public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
+		public T GetComponentInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentInChildren<T>(includeInactive);
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
+		public T GetComponentInParent<T>() => m_gameObject.GetComponentInParent<T>();
+		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => EngineHost.SendMessage(m_gameObject, methodName, value);
+	}
+
+	public class Behaviour : Component
+	{
+		internal bool m_enabled = true;
+		public bool enabled
+		{
+			get { return m_enabled; }
+			set { if (value != m_enabled) { m_enabled = value; EngineHost.EnabledChanged(this); } }
+		}
+		public bool isActiveAndEnabled => m_enabled && !IsNull(m_gameObject) && m_gameObject.activeInHierarchy;
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		[NonSerialized] internal bool m_awoken, m_started;
+
+		public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine, null);
+		public Coroutine StartCoroutine(string methodName, object value = null) =>
+			EngineHost.StartCoroutine(this, EngineHost.Call(this, methodName, value, value != null, false) as IEnumerator, methodName);
+		public void StopCoroutine(IEnumerator routine) => EngineHost.StopCoroutines(c => c.m_routine == routine);
+		public void StopCoroutine(Coroutine routine) => EngineHost.StopCoroutines(c => c == routine);
+		public void StopCoroutine(string methodName) => EngineHost.StopCoroutines(c => c.m_owner == this && c.m_methodName == methodName);
+		public void StopAllCoroutines() => EngineHost.StopCoroutines(c => c.m_owner == this);
+
+		public void Invoke(string methodName, float time) => EngineHost.AddInvoke(this, methodName, time, 0);
+		public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineHost.AddInvoke(this, methodName, time, repeatRate);
+		public void CancelInvoke() => EngineHost.s_invokes.RemoveAll(i => i.owner == this);
+		public void CancelInvoke(string methodName) => EngineHost.s_invokes.RemoveAll(i => i.owner == this && i.name == methodName);
+		public bool IsInvoking() => EngineHost.s_invokes.Exists(i => i.owner == this);
+		public bool IsInvoking(string methodName) => EngineHost.s_invokes.Exists(i => i.owner == this && i.name == methodName);
+
+		public static void print(object message) => Debug.Log(message);
+	}
+
+	public enum Space { World, Self }
+
+	public class Transform : Component, IEnumerable
+	{
+		[NonSerialized] internal Transform m_parent;
+		[NonSerialized] internal readonly List<Transform> m_children = new List<Transform>();
+		[NonSerialized] internal Vector3 m_localPosition;
+		[NonSerialized] internal Quaternion m_localRotation = Quaternion.identity;
+		[NonSerialized] internal Vector3 m_localScale = Vector3.one;
+
+		public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
+		public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value.normalized; } }
+		public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
+		public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } set { m_localRotation = Quaternion.Euler(value); } }
+
+		public Vector3 position
+		{
+			get { return m_parent == null ? m_localPosition : m_parent.TransformPoint(m_localPosition); }
+			set { m_localPosition = m_parent == null ? value : m_parent.InverseTransformPoint(value); }
+		}
+		public Quaternion rotation
+		{
+			get { return m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation; }
+			set { m_localRotation = (m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value).normalized; }
+		}
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+		public Vector3 lossyScale => m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale);
+		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
+		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
+
+		public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
+		public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
+		public int childCount => m_children.Count;
+		public Transform GetChild(int index) => m_children[index];
+		public IEnumerator GetEnumerator() => new List<Transform>(m_children).GetEnumerator();
+		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
+		public int GetSiblingIndex() => m_parent == null ? 0 : m_parent.m_children.IndexOf(this);
+		public void SetSiblingIndex(int index)
+		{
+			if (m_parent == null) return;
+			m_parent.m_children.Remove(this);
+			m_parent.m_children.Insert(Mathf.Clamp(index, 0, m_parent.m_children.Count), this);
+		}
+		public void SetAsFirstSibling() => SetSiblingIndex(0);
+		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+		public void DetachChildren() { foreach (Transform c in m_children.ToArray()) c.SetParent(null, true); }
+		public Transform Find(string path)
+		{
+			Transform t = this;
+			foreach (string part in path.Split('/'))
+			{
+				t = t.m_children.Find(c => c.name == part);
+				if (t == null) return null;
+			}
+			return t;
+		}
+
+		public void SetParent(Transform p) => SetParent(p, true);
+		public void SetParent(Transform p, bool worldPositionStays)
+		{
+			if (p != null && p.IsChildOf(this)) return;
+			Vector3 wp = position, ws = lossyScale;
+			Quaternion wr = rotation;
+			EngineHost.ChangeActive(gameObject, () =>
+			{
+				m_parent?.m_children.Remove(this);
+				m_parent = p;
+				p?.m_children.Add(this);
+			});
+			if (worldPositionStays)
+			{
+				position = wp;
+				rotation = wr;
+				Vector3 ps = p == null ? Vector3.one : p.lossyScale;
+				m_localScale = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
+			}
+		}
+		static float Div(float a, float b) => b == 0 ? 0 : a / b;
+
+		public Vector3 TransformPoint(Vector3 p)
+		{
+			Vector3 local = m_localPosition + m_localRotation * Vector3.Scale(m_localScale, p);
+			return m_parent == null ? local : m_parent.TransformPoint(local);
+		}
+		public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
+		public Vector3 InverseTransformPoint(Vector3 p)
+		{
+			if (m_parent != null) p = m_parent.InverseTransformPoint(p);
+			Vector3 v = Quaternion.Inverse(m_localRotation) * (p - m_localPosition);
+			return new Vector3(Div(v.x, m_localScale.x), Div(v.y, m_localScale.y), Div(v.z, m_localScale.z));
+		}
+		public Vector3 TransformDirection(Vector3 d) => rotation * d;
+		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
+
+		public void Translate(Vector3 t, Space relativeTo = Space.Self) { position += relativeTo == Space.Self ? TransformDirection(t) : t; }
+		public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
+		public void Rotate(Vector3 euler, Space relativeTo = Space.Self)
+		{
+			Quaternion q = Quaternion.Euler(euler);
+			if (relativeTo == Space.Self) localRotation = m_localRotation * q;
+			else rotation = q * rotation;
+		}
+		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
+		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) => Rotate((Quaternion.AngleAxis(angle, axis)).eulerAngles, relativeTo);
+		public void RotateAround(Vector3 point, Vector3 axis, float angle)
+		{
+			Quaternion q = Quaternion.AngleAxis(angle, axis);
+			position = point + q * (position - point);
+			rotation = q * rotation;
+		}
+		public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
+		public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
+		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+		{
+			Vector3 d = worldPosition - position;
+			if (d != Vector3.zero) rotation = Quaternion.LookRotation(d, worldUp);
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
+	[AttributeUsage(AttributeTargets.Class)] public sealed class SelectionBaseAttribute : Attribute { }
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public readonly Type m_Type0; public RequireComponent(Type type) { m_Type0 = type; } }
+}
