@@ -494,6 +494,7 @@ public class MatchSimulator : MonoBehaviour {
         for (int i = 0; i < m_custom_frames.Length; i++) {
             m_custom_frames[i] = new MatchSimulatorFrame();
             m_custom_frames[i].ResetFrame();
+            m_custom_frames[i].m_flipped = !m_is_second_half; // world positions: the first half must not mirror them
         }
 
         List<PlayerDistanceRecord> playerDistances = new List<PlayerDistanceRecord>();

@@ -45,6 +45,6 @@ public class MatchSimulatorFrame
 	/// </summary>
 	public Vector3 GetReversePlayerPos(int i)
 	{
-		return HALF_TURN * m_player_positions[i];
+		return m_flipped ? m_player_positions[i] : HALF_TURN * m_player_positions[i];
 	}
 }

@@ -10,30 +10,31 @@ using System.Collections.Generic;
 /// </summary>
 public class MatchStateController : MonoSingleton<MatchStateController>
 {
+	/// <summary>Raised in match order; the comments give each event's args.</summary>
 	public enum MatchEvent
 	{
 		PrematchView,
-		WalkOnPitch,
-		MatchStart,
-		KickOff,
-		Tick,
+		WalkOnPitch,				// Action to call when the walk-on ends
+		MatchStart,					// active Team, passive Team, Transform[9] pitch zones
+		KickOff,					// active score, passive score, Action called as the kick-off phase starts
+		Tick,						// real seconds of one match minute
 		PauseMatch,
 		ResumeMatch,
-		BallZoneChanged,
-		PossessionGained,
-		PossessionLost,
-		CounterAttack,
-		ActiveMatchChanceBuildUp,
-		ActiveMatchChance,
-		PassiveMatchChance,
-		GoalScored,
-		GoalMissed,
-		ReKickOff,
-		PlayerInjured,
-		PlayerBooked,
-		HalfTime,
-		MatchEnded,
-		MatchResolved
+		BallZoneChanged,			// PitchZone
+		PossessionGained,			// PitchZone
+		PossessionLost,				// PitchZone
+		CounterAttack,				// PitchZone from, PitchZone to
+		ActiveMatchChanceBuildUp,	// difficulty tier
+		ActiveMatchChance,			// chance name, shooting Player
+		PassiveMatchChance,			// rolled float 0..1, conversion rate float 0..1
+		GoalScored,					// team name, scorer Player or PitchZone, active score, passive score[, true: replay]
+		GoalMissed,					// shot on target
+		ReKickOff,					// Action called as the kick-off phase starts, phase transition time
+		PlayerInjured,				// Player
+		PlayerBooked,				// bookings, Player, Team, team name
+		HalfTime,					// active score, passive score
+		MatchEnded,					// active score, passive score
+		MatchResolved				// active score, passive score
 	}
 
 	public enum PitchArea
@@ -165,8 +166,8 @@ public class MatchStateController : MonoSingleton<MatchStateController>
 	}
 
 	/// <summary>
-	/// Restarts the ticker. The rest of the current minute (cards still due, half or full time)
-	/// is played first; after half time the second half kicks off.
+	/// Restarts the ticker (after half time the second half kicks off first), then plays the rest
+	/// of the current minute: cards still due, half or full time.
 	/// </summary>
 	public void ResumeMatch()
 	{
@@ -311,10 +312,10 @@ public class MatchStateController : MonoSingleton<MatchStateController>
 
 		string chanceName = MatchChanceOrganizer.Instance.GetNextChanceByDifficultyTier(card.DifficultyIndex,
 			MatchChanceOrganizer.ChanceTableType.ACTIVE_TEAM).Key;
-		GameData.CheckInstance();
 		MatchChanceManager.Instance.ImportMatchChance(GameData.Instance.match_chance_json_list.GetData(chanceName));
-		MatchChanceManager.Instance.MatchChanceFinished = HandleActiveChanceFinished;
-		ActiveTeamShootingPlayer = PickShootingPlayer(TeamManager.ActiveTeam);
+		MatchChanceManager.Instance.MatchChanceFinished += HandleActiveChanceFinished;
+		// The chance picked its shooter from the active team's players.
+		ActiveTeamShootingPlayer = MatchChanceManager.Instance.m_human_player.Player;
 		m_activeHasBall = true;
 		m_ballZone = PitchZone.RightMiddle;
 
@@ -324,7 +325,7 @@ public class MatchStateController : MonoSingleton<MatchStateController>
 
 	void HandleActiveChanceFinished(bool goalScored, bool shotOnTarget)
 	{
-		MatchChanceManager.Instance.MatchChanceFinished = null;
+		MatchChanceManager.Instance.MatchChanceFinished -= HandleActiveChanceFinished;
 		if (goalScored)
 		{
 			ActiveTeamScore++;
@@ -385,12 +386,6 @@ public class MatchStateController : MonoSingleton<MatchStateController>
 		Player player = team.MatchDayPlayers[UnityEngine.Random.Range(0, team.MatchDayPlayers.Count)];
 		player.Book();
 		RaiseMatchEvent(MatchEvent.PlayerBooked, player.Bookings, player, team, team.Name);
-	}
-
-	Player PickShootingPlayer(Team team)
-	{
-		List<Player> players = team.MatchDayPlayers.FindAll(p => p.Position != Player.PlayerPosition.Goalkeeper);
-		return players[UnityEngine.Random.Range(0, players.Count)];
 	}
 
 	/// <summary>MatchEventView pops up goals and possession changes at the ball zone (PLAN decision 11).</summary>

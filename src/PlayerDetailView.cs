@@ -7,7 +7,6 @@ using UnityEngine;
 public class PlayerDetailView : PlayerDetailViewBase
 {
 	[SerializeField] UILabel m_priceLabel;
-	[SerializeField] FitnessView m_fitnessView;
 	[SerializeField] string m_idleAnimationClip = "idle";
 
 	/// <summary>The squad's rows follow the player's own events, so squadView needs no call.</summary>
@@ -18,7 +17,6 @@ public class PlayerDetailView : PlayerDetailViewBase
 		SetSkillStars();
 		SetPlayerLabels(isBuying);
 		SetCountryFlag();
-		m_fitnessView.SetFitness((int)p.CurrentFitnessState);
 		NGUITools.SetActiveSelf(m_priceLabel.gameObject, isBuying);
 		m_priceLabel.text = string.Format("{0:n0}", p.Price);
 		Open(m_idleAnimationClip);

@@ -15,23 +15,13 @@ public class PlayerDetailViewBase : MonoBehaviour
 	[SerializeField] UILabel m_ageLabel;
 	[SerializeField] UISprite m_countryFlag;
 	[SerializeField] UISprite[] m_starSprites;
-	[SerializeField] UIButton m_closeButton;
 
 	protected Player m_player;
 	protected string m_originalName;
 
-	void Start()
-	{
-		EventDelegate.Add(m_closeButton.onClick, Close);
-	}
-
-	void OnDestroy()
-	{
-		EventDelegate.Remove(m_closeButton.onClick, Close);
-	}
-
 	/// <summary>
-	/// Hides the view. A new, non-empty name typed into the name input becomes the player's name.
+	/// The close button's click: hides the view. A new, non-empty name typed into the name input
+	/// becomes the player's name.
 	/// </summary>
 	public void Close()
 	{

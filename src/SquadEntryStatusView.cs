@@ -1,12 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// A squad row's status icon: injured (with the matches he still misses), banned (with the matches
-/// of the ban), or hidden for an available player.
+/// A squad row's status icon (the matches label sits on it): injured (with the matches he still
+/// misses), banned (with the matches of the ban), or hidden for an available player.
 /// </summary>
 public class SquadEntryStatusView : MonoBehaviour
 {
-	[SerializeField] GameObject m_container;
 	[SerializeField] UISprite m_icon;
 	[SerializeField] UILabel m_matchesLabel;
 	[SerializeField] string m_injuredSpriteName = "Injured";
@@ -15,7 +14,7 @@ public class SquadEntryStatusView : MonoBehaviour
 	public void ShowStatus(Player player)
 	{
 		bool hasStatus = player.IsInjured || player.IsBanned;
-		NGUITools.SetActiveSelf(m_container, hasStatus);
+		NGUITools.SetActiveSelf(m_icon.gameObject, hasStatus);
 		if (player.IsInjured)
 		{
 			m_icon.spriteName = m_injuredSpriteName;

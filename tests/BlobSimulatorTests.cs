@@ -203,10 +203,6 @@ public class BlobSimulatorTests : IDisposable
 	{
 		BuildScene();
 		WalkOnAndStart();
-		// In the second half the frames show as recorded, and so do the wandering frames.
-		Raise(ME.HalfTime, 0, 0);
-		Raise(ME.KickOff, 0, 0, (Action)(() => { }));
-		EngineHost.Run(1f);
 		var start = Array.ConvertAll(m_blobs, b => b.transform.position);
 		Raise(ME.BallZoneChanged, Zone.CenterTop);
 
@@ -224,7 +220,7 @@ public class BlobSimulatorTests : IDisposable
 			endInZone += InZone(end) ? 1 : 0;
 		}
 		Assert.InRange(endInZone, 2, 22);
-		// The keepers only wander about their own spots while the frames play.
+		// The keepers only wander about their own spots while the frames play (not mirrored).
 		for (float t = 0f; t < 0.15f * frames.Length + 0.5f; t += 1f / 30f)
 		{
 			EngineHost.Step();

@@ -82,6 +82,11 @@ public class EngineJobsTests
 		Assert.True(kept != null);
 	}
 
+	static void Near(Vector3 expected, Vector3 actual)
+	{
+		Assert.True((expected - actual).magnitude < 1e-4f, $"expected {expected}, got {actual}");
+	}
+
 	static void Tap(KeyCode key)
 	{
 		EngineHost.PressKey(key);
@@ -110,19 +115,19 @@ public class EngineJobsTests
 		{
 			Tap(key);
 			Assert.True(camera.gameObject.activeSelf);
-			Assert.Equal(new Vector3(52, 5, 0), camera.transform.position);
+			Near(new Vector3(52, 5, 0), camera.transform.position);
 			Assert.True(Quaternion.Euler(10, yaw, 0) == camera.transform.rotation);
 		}
 
 		// CUSTOM starts at (0, 2, 0) looking along +x: W moves 0.2 forward, D 0.2 right, the right arrow turns 1 degree.
 		Tap(KeyCode.Alpha6);
-		Assert.Equal(new Vector3(0, 2, 0), camera.transform.position);
+		Near(new Vector3(0, 2, 0), camera.transform.position);
 		EngineHost.PressKey(KeyCode.W);
 		EngineHost.Run(5 / 30f);
 		EngineHost.ReleaseKey(KeyCode.W);
 		Assert.Equal(1f, camera.transform.position.x, 4);
 		Tap(KeyCode.D);
-		Assert.Equal(new Vector3(1, 2, -0.2f), camera.transform.position);
+		Near(new Vector3(1, 2, -0.2f), camera.transform.position);
 		Tap(KeyCode.RightArrow);
 		Tap(KeyCode.UpArrow);
 		Assert.True(Quaternion.Euler(1, 91, 0) == camera.transform.rotation);
@@ -144,14 +149,14 @@ public class EngineJobsTests
 		drag.StartDragging();
 		Assert.False(collider.enabled);
 		drag.StopDragging(other);
-		Assert.Equal(new Vector3(1, 0, 0), item.transform.position);
-		Assert.Equal(new Vector3(9, 0, 0), other.transform.position);
+		Near(new Vector3(1, 0, 0), item.transform.position);
+		Near(new Vector3(9, 0, 0), other.transform.position);
 		Assert.False(collider.enabled);
 
 		drag.StartDragging();
 		drag.StopDragging(view);
-		Assert.Equal(new Vector3(5, 0, 0), item.transform.position);
-		Assert.Equal(new Vector3(1, 0, 0), view.transform.position);
+		Near(new Vector3(5, 0, 0), item.transform.position);
+		Near(new Vector3(1, 0, 0), view.transform.position);
 		Assert.True(collider.enabled);
 	}
 }

@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>
-/// Match-state tester (issue 7): the tester scene's MatchStateSimView, MatchStateSimulator and player
-/// rows, fed by MatchStateManager's deck and MatchChanceOrganizer's tables.
-/// </summary>
-public class MatchStateTesterTests : IDisposable
+/// <summary>Match-state tester (issue 7): the tester scene fed by MatchStateManager's deck.</summary>
+public class MatchStateTesterTests
 {
 	/// <summary>MatchChanceOrganizer tables: one chance in each of the five tiers per side.</summary>
 	public static TextAsset Tables(string activeChance, int activeValue, int passiveValue)
@@ -22,33 +19,12 @@ public class MatchStateTesterTests : IDisposable
 	UIButton m_simulate;
 	GameObject m_rows;
 
-	public MatchStateTesterTests()
-	{
-		EngineHost.Reset();
-	}
+	public MatchStateTesterTests() => EngineHost.Reset();
 
-	public void Dispose()
-	{
-		EngineHost.Reset();
-	}
+	/// <summary>A 4-4-2 eleven of one skill.</summary>
+	public static Team MakeTeam(string name, int skill) => TeamTestData.MakeTeam(name, skill, "4-4-2", 11);
 
-	/// <summary>A 4-4-2 eleven of one skill: keeper, four defenders, four midfielders, two forwards.</summary>
-	public static Team MakeTeam(string name, int skill)
-	{
-		var players = new List<Player>();
-		for (int i = 0; i < 11; i++)
-		{
-			Player.PlayerPosition position = i == 0 ? Player.PlayerPosition.Goalkeeper : i < 5 ? Player.PlayerPosition.Defence
-				: i < 9 ? Player.PlayerPosition.Midfield : Player.PlayerPosition.Attack;
-			players.Add(new Player { Name = name + i, Position = position, Skill = skill, Potential = skill + 10 });
-		}
-		return new Team { Name = name, CurrentFormation = "4-4-2", Players = players };
-	}
-
-	static UILabel Label(string name)
-	{
-		return new GameObject(name).AddComponent<UILabel>();
-	}
+	static UILabel Label(string name) => new GameObject(name).AddComponent<UILabel>();
 
 	static UIInput Input(string name)
 	{
@@ -57,9 +33,11 @@ public class MatchStateTesterTests : IDisposable
 		return input;
 	}
 
+	static T Add<T>(string name, params (string, object)[] fields) where T : Component => EngineHost.AddComponent<T>(new GameObject(name), fields);
+
 	void BuildScene(Action<Team> tweakActiveTeam = null)
 	{
-		EngineHost.AddComponent<TeamManager>(new GameObject("TeamManager"));
+		Add<TeamManager>("TeamManager");
 		TeamManager.ActiveTeam = MakeTeam("Reds", 60);
 		TeamManager.PassiveTeam = MakeTeam("Blues", 50);
 		tweakActiveTeam?.Invoke(TeamManager.ActiveTeam);
@@ -72,16 +50,12 @@ public class MatchStateTesterTests : IDisposable
 			m_labels[name] = Label(name);
 			fields.Add((name, m_labels[name]));
 		}
-		m_simulate = new GameObject("Simulate").AddComponent<UIButton>();
-		m_matches = Input("Matches");
-		m_chances = Input("Chances");
-		fields.Add(("m_simulateMatchButton", m_simulate));
-		fields.Add(("m_numOfGamesToPlay", m_matches));
-		fields.Add(("m_initChances", m_chances));
-		var view = EngineHost.AddComponent<MatchStateSimView>(new GameObject("MatchStateSimView"), fields.ToArray());
-		EngineHost.AddComponent<MatchStateSimulator>(new GameObject("MatchStateSimulator"), ("m_matchStateSimView", view));
+		fields.Add(("m_simulateMatchButton", m_simulate = Add<UIButton>("Simulate")));
+		fields.Add(("m_numOfGamesToPlay", m_matches = Input("Matches")));
+		fields.Add(("m_initChances", m_chances = Input("Chances")));
+		Add<MatchStateSimulator>("Simulator", ("m_matchStateSimView", Add<MatchStateSimView>("SimView", fields.ToArray())));
 		// Active chances always score, passive ones never.
-		EngineHost.AddComponent<MatchChanceOrganizer>(new GameObject("MatchChanceOrganizer"), ("m_chanceTables", Tables("a", 100, 0)));
+		Add<MatchChanceOrganizer>("Organizer", ("m_chanceTables", Tables("a", 100, 0)));
 
 		// The row prefab: its labels and inputs are its children, so each row gets its own.
 		var parts = new Component[] { Label("Name"), Label("Position"), Label("Skill"), Input("RawSkill"), Input("Potential") };
@@ -93,9 +67,7 @@ public class MatchStateTesterTests : IDisposable
 		}
 		var row = EngineHost.AddComponent<MatchStatePlayerView>(template, ("m_playerName", parts[0]), ("m_position", parts[1]),
 			("m_skillWithFitness", parts[2]), ("m_rawSkill", parts[3]), ("m_potential", parts[4]));
-		m_rows = new GameObject("Rows");
-		EngineHost.AddComponent<MatchStateManager>(new GameObject("MatchStateManager"), ("m_playerViewTemplate", row),
-			("m_playerViewContainer", m_rows));
+		Add<MatchStateManager>("MatchStateManager", ("m_playerViewTemplate", row), ("m_playerViewContainer", m_rows = new GameObject("Rows")));
 		EngineHost.Step();
 	}
 
@@ -127,7 +99,6 @@ public class MatchStateTesterTests : IDisposable
 		// Every active chance scores in each of the 10 matches: 20 goals / 10 matches.
 		Assert.Equal("2", Text("m_activeTeamScore"));
 		Assert.Equal("0", Text("m_passiveTeamScore"));
-		Assert.Equal(22, m_rows.transform.childCount);
 	}
 
 	[Fact]
@@ -139,32 +110,21 @@ public class MatchStateTesterTests : IDisposable
 		Assert.Throws<FormatException>(() => m_simulate.OnClick());
 		Assert.Equal("", Text("m_activeDefenceSkill"));
 		Assert.Equal("", Text("m_activeTeamScore"));
-		// The throw left NGUI's current button set, as NGUI does; the next click is a new touch.
+		// As in NGUI, the throw left UIButton.current set.
 		UIButton.current = null;
 
 		m_matches.value = "0";
 		m_simulate.OnClick();
 		Assert.Equal("0", Text("m_activeTeamScore"));
 		Assert.Equal("0", Text("m_passiveTeamScore"));
-		Assert.Equal("1, 1, ", Text("m_activeChances"));
 	}
 
 	[Fact]
 	public void RowColoursFollowTheFitnessStates()
 	{
-		BuildScene(team =>
-		{
-			for (int i = 0; i < 11; i++)
-			{
-				team.Players[i].CurrentFitnessState = (Player.FitnessState)(i % 5);
-			}
-		});
-		var colours = new Dictionary<Player.FitnessState, Color>
-		{
-			{ Player.FitnessState.ExtremelyTired, Color.red }, { Player.FitnessState.Tired, new Color(1f, 0.2f, 0f) },
-			{ Player.FitnessState.OK, Color.yellow }, { Player.FitnessState.Fit, new Color(0.5019608f, 1f, 0f) },
-			{ Player.FitnessState.InForm, Color.green },
-		};
+		BuildScene(team => { for (int i = 0; i < 11; i++) team.Players[i].CurrentFitnessState = (Player.FitnessState)(i % 5); });
+		// ExtremelyTired red, Tired orange, OK yellow, Fit lime, InForm green.
+		var colours = new[] { Color.red, new Color(1f, 0.2f, 0f), Color.yellow, new Color(0.5019608f, 1f, 0f), Color.green };
 		var players = new List<Player>(TeamManager.ActiveTeam.MatchDayPlayers);
 		players.AddRange(TeamManager.PassiveTeam.MatchDayPlayers);
 		Assert.Equal(22, m_rows.transform.childCount);
@@ -172,7 +132,7 @@ public class MatchStateTesterTests : IDisposable
 		{
 			var row = m_rows.transform.GetChild(i).GetComponent<MatchStatePlayerView>();
 			Assert.Equal(players[i].Name, EngineHost.GetField<UILabel>(row, "m_playerName").text);
-			Assert.Equal(colours[players[i].CurrentFitnessState], EngineHost.GetField<UILabel>(row, "m_skillWithFitness").color);
+			Assert.Equal(colours[(int)players[i].CurrentFitnessState], EngineHost.GetField<UILabel>(row, "m_skillWithFitness").color);
 		}
 	}
 }

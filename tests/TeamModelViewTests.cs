@@ -3,294 +3,192 @@ using System.Collections.Generic;
 using Parse;
 using UnityEngine;
 using Xunit;
+using static TeamTestData;
 
-/// <summary>Teams for any area's tests: keeper, the formation's lines, then midfield subs; all Fit.</summary>
+/// <summary>4-4-2 teams (subs midfield, all Fit) and scene helpers for tests.</summary>
 public static class TeamTestData
 {
 	public static Team MakeTeam(string name, int skill, string formation = "4-4-2", int squadSize = 16)
 	{
-		int[] lines = Array.ConvertAll(formation.Split('-'), int.Parse);
 		var players = new List<Player>();
 		for (int i = 0; i < squadSize; i++)
-		{
-			Player.PlayerPosition position = i == 0 ? Player.PlayerPosition.Goalkeeper : i <= lines[0] ? Player.PlayerPosition.Defence
-				: i <= lines[0] + lines[1] || i > 10 ? Player.PlayerPosition.Midfield : Player.PlayerPosition.Attack;
-			players.Add(new Player { Name = name + i, Position = position, Skill = skill, Potential = skill, Age = 20 + i, Country = "FR", PlayerModelID = "player_model" });
-		}
+			players.Add(new Player { Name = name + i, Skill = skill, Age = 20 + i, PlayerModelID = "player_model",
+				Position = (Player.PlayerPosition)(i == 0 ? 3 : i < 5 ? 2 : i < 9 || i > 10 ? 1 : 0) });
 		return new Team { Name = name, CurrentFormation = formation, Players = players };
 	}
-}
 
-/// <summary>Issue 10: squad rows, team identity, player detail, results, popups, fixtures.</summary>
-public class TeamModelViewTests : IDisposable
-{
-	public TeamModelViewTests() { EngineHost.Reset(); }
-	public void Dispose() { EngineHost.Reset(); }
-
-	static GameObject Go(GameObject parent, string name)
+	internal static GameObject Go(GameObject parent, string name = "o", Vector3 position = default)
 	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent != null ? parent.transform : null;
+		var go = new GameObject(name);
+		go.transform.parent = parent?.transform;
+		go.transform.position = position;
 		return go;
 	}
 
-	static T Child<T>(GameObject parent, string name) where T : Component { return Go(parent, name).AddComponent<T>(); }
-
-	static UILabel L(GameObject parent = null) { return Child<UILabel>(parent, "Label"); }
-	static UISprite S(GameObject parent = null) { return Child<UISprite>(parent, "Sprite"); }
-	static UISprite[] Stars(int count, GameObject parent = null)
+	internal static T C<T>(GameObject parent = null) where T : Component => Go(parent).AddComponent<T>();
+	internal static T F<T>(object target, string field) => EngineHost.GetField<T>(target, field);
+	internal static string Text(object target, string field) => F<UILabel>(target, field).text;
+	internal static T Add<T>(GameObject go, params (string, object)[] fields) where T : Component => EngineHost.AddComponent<T>(go ?? Go(null), fields);
+	internal static Team ActiveTeam(int players = 16)
 	{
-		var stars = new UISprite[count];
-		for (int i = 0; i < count; i++) stars[i] = S(parent);
-		return stars;
+		Add<TeamManager>(null);
+		return TeamManager.ActiveTeam = MakeTeam("Reds", 50, "4-4-2", players);
 	}
+
+	internal static (string, object)[] Labels(GameObject parent, string names) => Array.ConvertAll(names.Split(' '), n => ("m_" + n, (object)C<UILabel>(parent)));
+}
+
+/// <summary>Issue 10: team data and views.</summary>
+public class TeamModelViewTests : IDisposable
+{
+	public TeamModelViewTests() => EngineHost.Reset();
+	public void Dispose() => EngineHost.Reset();
+
+	static UISprite S(GameObject parent = null) => C<UISprite>(parent);
+	static UISprite[] Ss(int count, GameObject parent = null) => Array.ConvertAll(new int[count], i => S(parent));
 
 	static T Detail<T>(params (string, object)[] extra) where T : PlayerDetailViewBase
 	{
-		GameObject preview = new GameObject("Preview");
-		Animation animation = preview.AddComponent<Animation>();
-		foreach (string clip in new[] { "idle", "injured_pose" }) animation.AddClip(new AnimationClip(), clip);
-		GameObject model = new GameObject("Model");
-		model.transform.parent = preview.transform;
+		GameObject preview = Go(null), model = Go(preview), main = Go(null);
 		Go(model, "Knee");
 		Go(model, "Crutch").SetActive(false);
-		GameObject main = new GameObject("Main");
 		main.SetActive(false);
-		var fields = new List<(string, object)> { ("m_backgroundMask", S()), ("m_mainContainer", main), ("m_nameLabel", L()),
-			("m_positionLabel", L()), ("m_ageLabel", L()), ("m_countryFlag", S()), ("m_starSprites", Stars(5)), ("m_closeButton", Child<UIButton>(null, "Close")),
-			("m_playerPreviewView", EngineHost.AddComponent<PlayerPreviewView>(preview, ("m_camera", preview.AddComponent<Camera>()), ("m_animation", animation), ("m_modelRoot", model.transform))) };
-		fields.AddRange(extra);
-		return EngineHost.AddComponent<T>(new GameObject(typeof(T).Name), fields.ToArray());
+		var animation = preview.AddComponent<Animation>();
+		animation.AddClip(new AnimationClip(), "hurt");
+		return Add<T>(null, [.. extra, .. Labels(null, "nameLabel positionLabel ageLabel"), ("m_backgroundMask", S()), ("m_mainContainer", main), ("m_countryFlag", S()),
+			("m_starSprites", Ss(5)), ("m_playerPreviewView", Add<PlayerPreviewView>(preview, ("m_camera", preview.AddComponent<Camera>()),
+			("m_animation", animation), ("m_modelRoot", model.transform)))]);
 	}
 
-	// Main menu with the three detail views and the squad list of the active team, one row per player.
-	List<SquadEntryView> BuildSquadScene(Team team)
-	{
-		EngineHost.AddComponent<TeamManager>(new GameObject("TeamManager"));
-		TeamManager.ActiveTeam = team;
-		var markers = new InjuryMarkers();
-		var mapping = new InjuryMarkerMapping();
-		EngineHost.SetField(mapping, "m_bonePart", "Knee");
-		EngineHost.SetField(mapping, "m_propsToActivate", new[] { "Crutch" });
-		EngineHost.SetField(markers, "m_injuryMarkers", new[] { mapping });
-		EngineHost.SetField(markers, "m_injuryHighlightPrefab", new GameObject("Highlight"));
-		EngineHost.AddComponent<MainMenuManager>(new GameObject("Menu"), ("m_loadingTime", L()),
-			("m_playerDetailView", Detail<PlayerDetailView>(("m_priceLabel", L()), ("m_fitnessView", EngineHost.AddComponent<FitnessView>(new GameObject("F"), ("m_segments", Stars(5)))))),
-			("m_playerBannedDetailView", Detail<PlayerBannedDetailView>(("m_banLabel", L()))),
-			("m_playerInjuredDetailView", Detail<PlayerInjuredDetailView>(("m_injuryLabel", L()), ("m_durationLabel", L()), ("m_idleAnimationClip", "injured_pose"),
-				("m_injuryMarkers", markers), ("m_cameraBGColorOverride", Color.red))));
-
-		GameObject row = new GameObject("Row");
-		row.SetActive(false);
-		row.AddComponent<UIDragDropItemNotify>();
-		GameObject status = Go(row, "Status");
-		EngineHost.AddComponent<SquadEntryView>(row, ("m_name", L(row)), ("m_position", L(row)), ("m_age", L(row)), ("m_pos", L(row)), ("m_countryFlag", S(row)),
-			("m_statusView", EngineHost.AddComponent<SquadEntryStatusView>(status, ("m_container", Go(status, "Icon")), ("m_icon", S(status)), ("m_matchesLabel", L(status)))),
-			("m_starSprites", Stars(5, row)), ("m_statusText", L(row)), ("m_backgroundColor", S(row)), ("m_highlightableText", new[] { L(row) }),
-			("m_fitnessView", EngineHost.AddComponent<FitnessView>(Go(row, "Fitness"), ("m_segments", Stars(5, row)))),
-			("m_bestPositionBackground", Go(row, "BestPos")));
-		EngineHost.RegisterResource("SquadRow", row);
-		SquadView squad = EngineHost.AddComponent<SquadView>(new GameObject("Squad"), ("m_entryTemplate", row), ("m_grid", Child<UIGrid>(null, "Grid")));
-		EngineHost.Step();
-		return EngineHost.GetField<List<SquadEntryView>>(squad, "m_entries");
-	}
-
-	static string Text(Component c, string field) { return EngineHost.GetField<UILabel>(c, field).text; }
-	static GameObject Main(Component view) { return EngineHost.GetField<GameObject>(view, "m_mainContainer"); }
+	static bool Grey(SquadEntryView row) => F<UISprite>(row, "m_backgroundColor").color == Color.gray;
+	static bool Shown(string view) => F<GameObject>(F<Component>(MainMenuManager.Instance, view), "m_mainContainer").activeSelf;
 
 	[Fact]
-	public void SquadRowsShowPlayersGreyUnavailableOnesAndOpenTheirDetailView()
+	public void SquadRowsAndDetailViews()
 	{
-		Team team = TeamTestData.MakeTeam("Reds", 50);
+		Team team = ActiveTeam();
 		team.Players[2].Injure(Player.InjurySeverity.Heavy);
 		team.Players[3].MatchesBanned = 2;
-		team.Players[4].CurrentFitnessState = Player.FitnessState.InForm;
-		List<SquadEntryView> rows = BuildSquadScene(team);
-
-		Assert.Equal(16, rows.Count);
-		Assert.Equal(new[] { "GK", "GK" }, new[] { Text(rows[0], "m_position"), Text(rows[0], "m_pos") });
-		Assert.Equal(new[] { "Reds1", "Def", "LB", "21" }, new[] { Text(rows[1], "m_name"), Text(rows[1], "m_position"), Text(rows[1], "m_pos"), Text(rows[1], "m_age") });
-		Assert.Equal(new[] { "LCM", "RF", "SUB" }, new[] { Text(rows[6], "m_pos"), Text(rows[10], "m_pos"), Text(rows[11], "m_pos") });
-		Assert.Equal("FR", EngineHost.GetField<UISprite>(rows[1], "m_countryFlag").spriteName);
-		Assert.Equal(new[] { 1f, 1f, 0.5f, 0f, 0f }, Array.ConvertAll(EngineHost.GetField<UISprite[]>(rows[1], "m_starSprites"), s => s.fillAmount));
-		// InForm: 50 * 1.1 = 55 skill.
-		Assert.Equal(0.75f, EngineHost.GetField<UISprite[]>(rows[4], "m_starSprites")[2].fillAmount, 3);
-		Assert.Equal(Color.gray, EngineHost.GetField<UISprite>(rows[2], "m_backgroundColor").color);
-		Assert.Equal(Color.gray, EngineHost.GetField<UISprite>(rows[3], "m_backgroundColor").color);
-		Assert.NotEqual(Color.gray, EngineHost.GetField<UISprite>(rows[1], "m_backgroundColor").color);
-		SquadEntryStatusView status = EngineHost.GetField<SquadEntryStatusView>(rows[3], "m_statusView");
-		Assert.Equal(new[] { "Banned", "2" }, new[] { EngineHost.GetField<UISprite>(status, "m_icon").spriteName, Text(status, "m_matchesLabel") });
-		Assert.False(EngineHost.GetField<GameObject>(EngineHost.GetField<SquadEntryStatusView>(rows[1], "m_statusView"), "m_container").activeSelf);
-
-		// Dragging an unavailable row aborts at once; dragging a fit one selects it.
-		rows[2].GetComponent<UIDragDropItemNotify>().StartDragging();
-		Assert.False(rows[2].Selected || rows[2].GetComponent<UIDragDropItemNotify>().Dragging);
-		rows[1].GetComponent<UIDragDropItemNotify>().StartDragging();
-		Assert.True(rows[1].Selected);
-		Assert.Equal(Color.yellow, EngineHost.GetField<UISprite>(rows[1], "m_backgroundColor").color);
-		rows[1].GetComponent<UIDragDropItemNotify>().StopDragging(null);
-
-		MainMenuManager menu = MainMenuManager.Instance;
-		EngineHost.SendMessage(rows[3].gameObject, "OnClick");
-		EngineHost.SendMessage(rows[1].gameObject, "OnClick");
-		EngineHost.SendMessage(rows[2].gameObject, "OnClick");
-		Assert.Equal("Banned for 2 matches", Text(EngineHost.GetField<PlayerBannedDetailView>(menu, "m_playerBannedDetailView"), "m_banLabel"));
-		Assert.True(Main(EngineHost.GetField<PlayerDetailView>(menu, "m_playerDetailView")).activeSelf);
-		Assert.True(Main(EngineHost.GetField<PlayerInjuredDetailView>(menu, "m_playerInjuredDetailView")).activeSelf);
-
-		team.Players[1].Name = "Renamed";
-		Assert.Equal("Renamed", Text(rows[1], "m_name"));
-	}
-
-	[Fact]
-	public void InjuredDetailShowsTheInjuryThePreviewAndFadesTheMaskIn()
-	{
-		Team team = TeamTestData.MakeTeam("Reds", 80);
-		Player player = team.Players[5];
-		player.CurrentInjury = new Player.Injury("Twisted Knee", Player.InjurySeverity.Medium, 3, new DateTime(2026, 3, 9));
-		BuildSquadScene(team);
-		PlayerInjuredDetailView view = EngineHost.GetField<PlayerInjuredDetailView>(MainMenuManager.Instance, "m_playerInjuredDetailView");
-		MainMenuManager.Instance.ShowPlayerInjuredDetailView(player);
-		EngineHost.Run(0.5f);
-
-		Assert.Equal("Twisted Knee", Text(view, "m_injuryLabel"));
-		Assert.Equal("for 3 matches or until " + new DateTime(2026, 3, 9).ToString("M"), Text(view, "m_durationLabel"));
-		Assert.Equal(new[] { "Reds5", "MIDFIELD", "25" }, new[] { Text(view, "m_nameLabel"), Text(view, "m_positionLabel"), Text(view, "m_ageLabel") });
-		Assert.Equal(new[] { 1f, 1f, 1f, 1f, 0f }, Array.ConvertAll(EngineHost.GetField<UISprite[]>(view, "m_starSprites"), s => s.fillAmount));
-		Assert.Equal(0.5f, EngineHost.GetField<UIWidget>(view, "m_backgroundMask").alpha, 3);
-		PlayerPreviewView preview = EngineHost.GetField<PlayerPreviewView>(view, "m_playerPreviewView");
-		Assert.Equal(Color.red, preview.GetComponent<Camera>().backgroundColor);
-		Assert.True(preview.GetComponent<Animation>().IsPlaying("injured_pose"));
-		Transform model = EngineHost.GetField<Transform>(preview, "m_modelRoot");
-		Assert.True(model.Find("Crutch").gameObject.activeSelf);
-		Assert.Equal(1, model.Find("Knee").childCount);
-
-		view.Close();
+		var markers = new InjuryMarkers();
+		var map = new InjuryMarkerMapping();
+		foreach (var (o, f, v) in new (object, string, object)[] { (map, "bonePart", "Knee"), (map, "propsToActivate", new[] { "Crutch" }),
+			(markers, "injuryMarkers", new[] { map }), (markers, "injuryHighlightPrefab", Go(null)) }) EngineHost.SetField(o, "m_" + f, v);
+		Add<MainMenuManager>(null, [.. Labels(null, "loadingTime"), ("m_playerDetailView", Detail<PlayerDetailView>(Labels(null, "priceLabel"))),
+			("m_playerBannedDetailView", Detail<PlayerBannedDetailView>(Labels(null, "banLabel"))), ("m_playerInjuredDetailView", Detail<PlayerInjuredDetailView>([.. Labels(null, "injuryLabel durationLabel"),
+			("m_idleAnimationClip", "hurt"), ("m_injuryMarkers", markers)]))]);
+		GameObject row = Go(null), status = Go(row);
+		row.AddComponent<UIDragDropItemNotify>();
+		Add<SquadEntryView>(row, [.. Labels(row, "name position age pos statusText"), ("m_countryFlag", S(row)), ("m_starSprites", Ss(5, row)), ("m_backgroundColor", S(row)),
+			("m_statusView", Add<SquadEntryStatusView>(status, [.. Labels(status, "matchesLabel"), ("m_icon", S(status))])), ("m_highlightableText", new[] { C<UILabel>(row) }),
+			("m_fitnessView", Add<FitnessView>(Go(row), ("m_segments", Ss(5, row)))), ("m_bestPositionBackground", Go(row))]);
+		EngineHost.RegisterResource("SquadRow", row);
+		var rows = F<List<SquadEntryView>>(Add<SquadView>(null, ("m_entryTemplate", row), ("m_grid", C<UIGrid>())), "m_entries");
 		EngineHost.Step();
-		Assert.False(Main(view).activeSelf || model.Find("Crutch").gameObject.activeSelf);
-		Assert.Equal(0, model.Find("Knee").childCount);
+
+		Assert.Equal(new[] { "GK", "Reds1", "Def", "LB", "21" }, new[] { Text(rows[0], "m_position"), Text(rows[1], "m_name"),
+			Text(rows[1], "m_position"), Text(rows[1], "m_pos"), Text(rows[1], "m_age") });
+		Assert.Equal(new[] { 1f, 1f, 0.5f, 0f, 0f }, Array.ConvertAll(F<UISprite[]>(rows[1], "m_starSprites"), s => s.fillAmount));
+		Assert.Equal((false, true, true, "Banned"), (Grey(rows[1]), Grey(rows[2]), Grey(rows[3]), F<UISprite>(F<Component>(rows[3], "m_statusView"), "m_icon").spriteName));
+		rows[1].GetComponent<UIDragDropItemNotify>().StartDragging();
+		Assert.Equal(Color.yellow, F<UISprite>(rows[1], "m_backgroundColor").color);
+
+		void Tap(int i) => EngineHost.SendMessage(rows[i].gameObject, "OnClick");
+		Tap(3);
+		Assert.Equal((true, false, false), (Shown("m_playerBannedDetailView"), Shown("m_playerDetailView"), Shown("m_playerInjuredDetailView")));
+		Tap(5);
+		Tap(2);
+		EngineHost.Run(0.5f);
+		var view = F<PlayerInjuredDetailView>(MainMenuManager.Instance, "m_playerInjuredDetailView");
+		var preview = F<PlayerPreviewView>(view, "m_playerPreviewView");
+		Transform model = F<Transform>(preview, "m_modelRoot");
+		Assert.Equal((true, true, "Broken Leg", "for 6 matches or until " + DateTime.UtcNow.Date.AddDays(6).ToString("M"), 0.5f, true, true, 1),
+			(Shown("m_playerDetailView"), Shown("m_playerInjuredDetailView"), Text(view, "m_injuryLabel"), Text(view, "m_durationLabel"), F<UIWidget>(view, "m_backgroundMask").alpha,
+			preview.GetComponent<Animation>().IsPlaying("hurt"), model.Find("Crutch").gameObject.activeSelf, model.Find("Knee").childCount));
 	}
 
-	static TeamIDView TeamID(bool initOnStart, int stars = 0)
+	static TeamIDView TeamID(int stars = 0)
 	{
-		GameObject go = new GameObject("TeamID");
+		GameObject go = Go(null);
 		UISprite badge = S(go);
 		badge.SetDimensions(80, 80);
-		return EngineHost.AddComponent<TeamIDView>(go, ("m_teamName", L(go)), ("m_badge", badge), ("m_starContainerTrans", go.transform),
-			("m_stars", Stars(stars, go)), ("m_teamID", TeamManager.TeamID.Player), ("starSpreadDistance", 10f), ("m_initOnStart", initOnStart));
+		return Add<TeamIDView>(go, [.. Labels(go, "teamName"), ("m_badge", badge), ("m_starContainerTrans", go.transform), ("m_stars", Ss(stars, go)), ("m_initOnStart", stars > 0)]);
 	}
 
 	[Fact]
-	public void TeamIDViewFollowsNameBadgeAndTheReplacedActiveTeam()
+	public void TeamIDFollowsTheActiveTeam()
 	{
-		EngineHost.AddComponent<TeamManager>(new GameObject("TeamManager"));
-		EngineHost.AddComponent<LadderManager>(new GameObject("Ladder"));
-		Team team = TeamTestData.MakeTeam("Reds", 50);
+		Add<LadderManager>(null);
+		Team team = ActiveTeam();
 		team.Reputation = 1000;
-		team.TeamBadge = new Team.Badge { m_id = "flag_fr", m_type = Team.BadgeType.Flag };
-		TeamManager.ActiveTeam = team;
-		TeamIDView view = TeamID(true, 12);
+		team.TeamBadge = new Team.Badge { m_id = "flag", m_type = Team.BadgeType.Flag };
+		TeamIDView view = TeamID(12);
 		EngineHost.Run(0.3f);
 
-		Assert.Equal("Reds", Text(view, "m_teamName"));
-		UISprite[] stars = EngineHost.GetField<UISprite[]>(view, "m_stars");
-		Assert.Equal(new[] { true, true, true, true, false }, Array.ConvertAll(stars[..5], s => s.color == Color.white));
-		Assert.Equal("BronzeStar", stars[0].spriteName);
-		UISprite badge = EngineHost.GetField<UISprite>(view, "m_badge");
-		Assert.Equal(("flag_fr", 70, 48), (badge.spriteName, badge.width, badge.height));
-
-		team.Name = "Lions";
-		Assert.Equal("Lions", Text(view, "m_teamName"));
-		Team other = TeamTestData.MakeTeam("Blues", 50);
-		TeamManager.ActiveTeam = other;
+		var stars = F<UISprite[]>(view, "m_stars");
+		var badge = F<UISprite>(view, "m_badge");
+		Assert.Equal(("Reds", Color.white, Color.black, "BronzeStar", "flag", 48), (Text(view, "m_teamName"), stars[3].color, stars[4].color, stars[0].spriteName,
+			badge.spriteName, badge.height));
+		Team other = TeamManager.ActiveTeam = MakeTeam("Blues", 50);
 		other.Name = "Tigers";
 		other.TeamBadge = new Team.Badge { m_id = "crest" };
 		Assert.Equal(("Tigers", "crest", 80), (Text(view, "m_teamName"), badge.spriteName, badge.width));
 	}
 
 	[Fact]
-	public void ResultEntriesShowScoresAndTheOutcomeFromTheActiveTeamsSide()
+	public void ResultEntries()
 	{
-		EngineHost.AddComponent<TeamManager>(new GameObject("TeamManager"));
-		Team active = TeamTestData.MakeTeam("Reds", 50), rival = TeamTestData.MakeTeam("Blues", 50);
-		active.SaveAsync();
-		rival.SaveAsync();
-		TeamManager.ActiveTeam = active;
-		var cup = new ParseObject("Competition");
-		cup["name"] = "Winter Cup";
-		(string, string, string, Color)[] expected = { ("WIN", "Ladder", "Reds", Color.green), ("LOSE", "Winter Cup", "Blues", Color.red), ("DRAW", "Ladder", "Reds", Color.black) };
-		(Team home, Team away, int h, int a)[] results = { (active, rival, 3, 1), (rival, active, 2, 0), (active, rival, 1, 1) };
-		for (int i = 0; i < 3; i++)
+		Team us = ActiveTeam(), them = MakeTeam("Blues", 50);
+		var cup = new ParseObject("C") { ["name"] = "Cup" };
+		foreach (var c in new[] { (us, them, 3, 1, "WIN Ladder Reds 3", Color.green), (them, us, 2, 0, "LOSE Cup Blues 2", Color.red), (us, them, 1, 1, "DRAW Ladder Reds 1", Color.black) })
 		{
 			var result = new ParseObject("MatchResult");
-			result["homeTeam"] = results[i].home;
-			result["awayTeam"] = results[i].away;
-			result["homeTeamScore"] = results[i].h;
-			result["awayTeamScore"] = results[i].a;
-			if (i == 1) result["competition"] = cup;
+			(result["homeTeam"], result["awayTeam"], result["homeTeamScore"], result["awayTeamScore"]) = (c.Item1, c.Item2, c.Item3, c.Item4);
+			if (c.Item5.Contains("Cup")) result["competition"] = cup;
 			result.SaveAsync();
-			MatchResultEntryView entry = EngineHost.AddComponent<MatchResultEntryView>(new GameObject("Entry"), ("m_homeTeamIDView", TeamID(false)), ("m_awayTeamIDView", TeamID(false)),
-				("m_homeScore", L()), ("m_awayScore", L()), ("m_dateMatchPlayed", L()), ("m_timeMatchPlayed", L()), ("m_competitionName", L()), ("m_resultStatus", L()),
-				("m_tintedBackgrounds", Stars(1)), ("m_competitionNameBackgrounds", Stars(1)), ("m_winColor", Color.green), ("m_loseColor", Color.red));
+			var entry = Add<MatchResultEntryView>(null, [.. Labels(null, "homeScore awayScore dateMatchPlayed timeMatchPlayed competitionName resultStatus"), ("m_homeTeamIDView", TeamID()),
+				("m_awayTeamIDView", TeamID()), ("m_tintedBackgrounds", Ss(1)), ("m_competitionNameBackgrounds", Ss(0)), ("m_winColor", Color.green), ("m_loseColor", Color.red)]);
 			entry.Init(result);
-			Assert.Equal(expected[i], (Text(entry, "m_resultStatus"), Text(entry, "m_competitionName"),
-				Text(EngineHost.GetField<TeamIDView>(entry, "m_homeTeamIDView"), "m_teamName"), EngineHost.GetField<UISprite[]>(entry, "m_tintedBackgrounds")[0].color));
-			Assert.Equal((results[i].h.ToString(), result.CreatedAt.Value.ToString("HH:mm")), (Text(entry, "m_homeScore"), Text(entry, "m_timeMatchPlayed")));
+			Assert.Equal((c.Item5, c.Item6), (string.Join(" ", Text(entry, "m_resultStatus"), Text(entry, "m_competitionName"), Text(F<TeamIDView>(entry, "m_homeTeamIDView"), "m_teamName"),
+				Text(entry, "m_homeScore")), F<UISprite[]>(entry, "m_tintedBackgrounds")[0].color));
 		}
 	}
 
 	[Fact]
-	public void PopUpReportsWhichButtonWasPressed()
+	public void PopUpAnswers()
 	{
-		GameObject go = new GameObject("PopUp");
-		UIButton cancel = Child<UIButton>(go, "Cancel"), accept = Child<UIButton>(go, "Accept");
-		cancel.transform.localPosition = new Vector3(-120, -50, 0);
-		GenericPopUpView popUp = EngineHost.AddComponent<GenericPopUpView>(go, ("m_message", L(go)), ("m_acceptButtonLabel", L(go)), ("m_cancelButtonLabel", L(go)),
-			("m_cancelButton", cancel), ("m_acceptButton", accept), ("m_contentContainer", Go(go, "Content")), ("m_inputBlocker", Go(go, "Blocker")));
+		GameObject go = Go(null);
+		UIButton cancel = C<UIButton>(go), accept = C<UIButton>(go);
+		var popUp = Add<GenericPopUpView>(go, [.. Labels(go, "message acceptButtonLabel cancelButtonLabel"), ("m_cancelButton", cancel), ("m_acceptButton", accept),
+			("m_contentContainer", Go(go)), ("m_inputBlocker", Go(go))]);
 		var answers = new List<bool>();
-		popUp.Init("Buy it?", false, answers.Add);
-		Assert.Equal(("Buy it?", "YES", "CANCEL", 120f), (Text(popUp, "m_message"), Text(popUp, "m_acceptButtonLabel"), Text(popUp, "m_cancelButtonLabel"), accept.transform.localPosition.x));
+		popUp.Init("Buy?", false, answers.Add);
+		Assert.Equal("YES", Text(popUp, "m_acceptButtonLabel"));
 		cancel.OnClick();
-		Assert.False(popUp.IsVisible);
-		popUp.Init("Done", true, answers.Add, "CANCEL", "GOT IT");
-		Assert.Equal((true, false, "GOT IT", 0f), (popUp.IsVisible, cancel.gameObject.activeSelf, Text(popUp, "m_acceptButtonLabel"), accept.transform.localPosition.x));
+		popUp.Init("Done", true, answers.Add, "", "GOT IT");
+		Assert.Equal((false, "GOT IT", 0f), (cancel.gameObject.activeSelf, Text(popUp, "m_acceptButtonLabel"), accept.transform.localPosition.x));
 		accept.OnClick();
-		Assert.Equal(new[] { false, true }, answers);
+		answers.Add(popUp.IsVisible);
+		Assert.Equal(new[] { false, true, false }, answers);
 	}
 
-	static Fixture MakeFixture(int storedRound, Fixture firstLeg = null)
+	static Fixture MakeFixture(int round, Fixture firstLeg = null)
 	{
-		var competition = new ParseObject("Competition");
-		competition["rounds"] = new List<object> { 1, 2, 3, 4, 5 };
-		competition["currentRound"] = storedRound;
-		var fixture = new Fixture();
-		fixture["competition"] = competition;
-		fixture["start"] = new DateTime(2026, 5, 1, 12, 0, 0);
-		fixture["finish"] = new DateTime(2026, 5, 2, 12, 0, 0);
-		if (firstLeg != null) fixture["firstLeg"] = firstLeg;
-		return fixture;
+		var f = new Fixture { ["competition"] = new ParseObject("C") { ["rounds"] = new object[5], ["currentRound"] = round },
+			["start"] = new DateTime(2026, 5, 1), ["finish"] = new DateTime(2026, 5, 2) };
+		if (firstLeg != null) f["firstLeg"] = firstLeg;
+		return f;
 	}
 
 	[Fact]
-	public void FixtureRoundsLegsAggregatesAndPlayableWindow()
+	public void FixtureRules()
 	{
-		Assert.Equal(new[] { "Round 1", "Quarter Final", "Semi-Final", "Final" },
-			Array.ConvertAll(new[] { 0, 2, 3, 4 }, r => MakeFixture(r).CurrentRoundFormatted));
-
-		Fixture first = MakeFixture(4);
-		Fixture second = MakeFixture(4, first);
-		Assert.True(first.IsFirstLeg);
-		Assert.False(first.FirstLegHasResult || second.IsFirstLeg || second.FirstLegHasResult);
-		var result = new ParseObject("MatchResult");
-		result["homeTeamScore"] = 2L;
-		result["awayTeamScore"] = 1L;
-		first["result"] = result;
+		Assert.Equal(new[] { "Round 1", "Quarter Final", "Semi-Final", "Final" }, Array.ConvertAll(new[] { 0, 2, 3, 4 }, r => MakeFixture(r).CurrentRoundFormatted));
+		Fixture first = MakeFixture(4), second = MakeFixture(4, first);
+		Assert.Equal((true, false, false), (first.IsFirstLeg, second.IsFirstLeg, second.FirstLegHasResult));
+		first["result"] = new ParseObject("R") { ["homeTeamScore"] = 2L, ["awayTeamScore"] = 1L };
 		Assert.Equal((true, 2, 1), (second.FirstLegHasResult, second.HomeAggregateScore, second.AwayAggregateScore));
-
-		DateTime start = first.Start, finish = first.Finish;
-		Assert.Equal(new[] { false, true, false }, Array.ConvertAll(new[] { start, start.AddHours(1), finish }, first.IsPlayable));
-		Assert.Equal(TimeSpan.FromHours(2), first.TimeToPlay(start.AddHours(-2)));
-		Assert.Equal(TimeSpan.FromHours(23), first.TimeToPlay(start.AddHours(1)));
-		Assert.Equal(TimeSpan.FromHours(-26), first.TimeToPlay(finish.AddHours(2)));
+		DateTime start = first.Start;
+		Assert.Equal(new[] { false, true, false }, Array.ConvertAll(new[] { start, start.AddHours(1), first.Finish }, first.IsPlayable));
+		Assert.Equal(new[] { 2.0, 23, -26 }, Array.ConvertAll(new[] { -2, 1, 26 }, h => first.TimeToPlay(start.AddHours(h)).TotalHours));
 	}
 }

@@ -6,14 +6,11 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
 	public class AnimationClip : Object
 	{
 		public float length { get; set; } = 1;
-		public float frameRate { get; set; } = 30;
 		public WrapMode wrapMode { get; set; }
-		public bool legacy { get; set; } = true;
 	}
 
 	public class AnimationState
@@ -23,7 +20,6 @@ namespace UnityEngine
 		public bool enabled { get; set; }
 		public float time { get; set; }
 		public float speed { get; set; } = 1;
-		public float weight { get; set; }
 		public int layer { get; set; }
 		public WrapMode wrapMode { get; set; }
 		public float length => clip.length;
@@ -34,11 +30,9 @@ namespace UnityEngine
 	{
 		readonly List<AnimationState> m_states = new List<AnimationState>();
 		public AnimationClip clip { get; set; }
-		public bool playAutomatically { get; set; } = true;
 		public WrapMode wrapMode { get; set; }
 		public bool isPlaying => m_states.Exists(s => s.enabled);
 		public AnimationState this[string name] => m_states.Find(s => s.name == name);
-		public int GetClipCount() => m_states.Count;
 		public IEnumerator GetEnumerator() => m_states.GetEnumerator();
 
 		public void AddClip(AnimationClip clip, string newName)
@@ -47,23 +41,21 @@ namespace UnityEngine
 			m_states.Add(new AnimationState { clip = clip, name = newName, wrapMode = clip.wrapMode });
 			if (this.clip == null) this.clip = clip;
 		}
-		public void RemoveClip(string name) => m_states.RemoveAll(s => s.name == name);
 		public AnimationClip GetClip(string name) => this[name]?.clip;
 		public bool IsPlaying(string name) => this[name]?.enabled == true;
 
 		public bool Play() => clip != null && Play(m_states.Find(s => s.clip == clip)?.name ?? "");
-		public bool Play(string name, PlayMode mode = PlayMode.StopSameLayer)
+		public bool Play(string name)
 		{
 			AnimationState state = this[name];
 			if (state == null) { Debug.LogWarning($"The animation state {name} could not be played because it couldn't be found!"); return false; }
-			foreach (AnimationState s in m_states) if (s != state) { s.enabled = false; s.time = 0; s.weight = 0; }
+			foreach (AnimationState s in m_states) if (s != state) { s.enabled = false; s.time = 0; }
 			if (!state.enabled) state.time = 0;
 			state.enabled = true;
-			state.weight = 1;
 			return true;
 		}
 		/// <summary>Fades are not blended: the named clip plays at once, the others stop.</summary>
-		public void CrossFade(string name, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) => Play(name, mode);
+		public void CrossFade(string name, float fadeLength = 0.3f) => Play(name);
 		public void Stop() { foreach (AnimationState s in m_states) { s.enabled = false; s.time = 0; } }
 		public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0; } }
 		/// <summary>Unity applies the states' current poses to the bones here; the stand-in has no bones, the states keep their times.</summary>
@@ -92,9 +84,8 @@ namespace UnityEngine
 
 	public struct Keyframe
 	{
-		public float time, value, inTangent, outTangent;
-		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0; }
-		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
+		public float time, value;
+		public Keyframe(float time, float value) { this.time = time; this.value = value; }
 	}
 
 	/// <summary>Keys sorted by time; Evaluate is linear between keys and clamped outside them.</summary>
@@ -107,12 +98,6 @@ namespace UnityEngine
 		public Keyframe[] keys { get { return (Keyframe[])m_keys.Clone(); } set { m_keys = (Keyframe[])value.Clone(); Array.Sort(m_keys, (a, b) => a.time.CompareTo(b.time)); } }
 		public int length => m_keys.Length;
 		public Keyframe this[int index] => m_keys[index];
-		public int AddKey(float time, float value)
-		{
-			List<Keyframe> l = new List<Keyframe>(m_keys) { new Keyframe(time, value) };
-			keys = l.ToArray();
-			return Array.FindIndex(m_keys, k => k.time == time);
-		}
 		public float Evaluate(float time)
 		{
 			if (m_keys.Length == 0) return 0;
@@ -127,6 +112,5 @@ namespace UnityEngine
 		}
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
 			new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) => Linear(timeStart, valueStart, timeEnd, valueEnd);
 	}
 }

@@ -10,7 +10,7 @@ namespace UnityEngine
 {
 	public static class EngineHost
 	{
-		internal class Invocation { public MonoBehaviour owner; public string name; public double due; public float repeat; }
+		internal class Invocation { public MonoBehaviour owner; public string name; public double due; }
 
 		internal static readonly List<GameObject> s_objects = new List<GameObject>();
 		internal static readonly List<Invocation> s_invokes = new List<Invocation>();
@@ -27,7 +27,7 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (GameObject go in s_objects.ToArray()) if (!go.m_destroyed && go.transform.m_parent == null) DestroyNow(go);
+			DestroyNow(s_objects.Where(go => go.transform.m_parent == null).Cast<Object>().ToList());
 			s_objects.Clear();
 			s_invokes.Clear();
 			s_coroutines.Clear();
@@ -66,17 +66,18 @@ namespace UnityEngine
 			foreach (Invocation i in s_invokes.ToArray())
 			{
 				if (i.due > Time.s_time || !s_invokes.Contains(i)) continue;
-				if (i.repeat > 0) i.due += i.repeat; else s_invokes.Remove(i);
-				if (Object.IsNull(i.owner)) s_invokes.Remove(i);
-				else if (FindMethod(i.owner.GetType(), i.name, 0) == null) Debug.LogError($"Trying to Invoke method: {i.owner.GetType().Name}.{i.name} couldn't be called.");
+				s_invokes.Remove(i);
+				if (Object.IsNull(i.owner)) continue;
+				if (FindMethod(i.owner.GetType(), i.name, 0) == null) Debug.LogError($"Trying to Invoke method: {i.owner.GetType().Name}.{i.name} couldn't be called.");
 				else Call(i.owner, i.name, null, false, false);
 			}
 			foreach (GameObject go in s_objects.ToArray())
 				if (go.activeInHierarchy) foreach (Component c in go.m_components.ToArray()) if (c is Animation a && a.enabled) a.Advance(Time.deltaTime);
 			foreach (MonoBehaviour mb in Behaviours()) if (mb.m_started && mb.isActiveAndEnabled) Call(mb, "LateUpdate", null, false, false);
 			Physics.Simulate(Time.deltaTime);
-			foreach (var d in s_toDestroy.ToArray())
-				if (d.due <= Time.s_time) { s_toDestroy.Remove(d); DestroyNow(d.obj); }
+			List<Object> due = s_toDestroy.Where(d => d.due <= Time.s_time).Select(d => d.obj).ToList();
+			s_toDestroy.RemoveAll(d => d.due <= Time.s_time);
+			DestroyNow(due);
 			Input.EndFrame();
 		}
 
@@ -184,8 +185,6 @@ namespace UnityEngine
 
 		internal static Component Add(GameObject go, Type type, (string name, object value)[] fields)
 		{
-			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-				if (go.GetComponent(r.m_Type0) == null) Add(go, r.m_Type0, null);
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.m_gameObject = go;
 			go.m_components.Add(c);
@@ -230,36 +229,29 @@ namespace UnityEngine
 			if (!Object.IsNull(obj)) s_toDestroy.Add((obj, Time.s_time + t));
 		}
 
-		internal static void DestroyNow(Object obj)
+		internal static void DestroyNow(Object obj) => DestroyNow(new List<Object> { obj });
+
+		// Every object of the batch hears OnDisable and OnDestroy before any of them is gone (a reset or a frame's end).
+		static void DestroyNow(List<Object> objs)
 		{
-			if (Object.IsNull(obj)) return;
-			if (obj is GameObject go)
+			objs = objs.Where(o => !Object.IsNull(o)).Distinct(ReferenceEqualityComparer.Instance).Cast<Object>().ToList();
+			List<GameObject> tree = objs.OfType<GameObject>().SelectMany(Subtree).Distinct().ToList();
+			List<MonoBehaviour> gone = tree.SelectMany(g => g.m_components).Concat(objs.OfType<Component>()).OfType<MonoBehaviour>().Distinct().ToList();
+			foreach (MonoBehaviour mb in gone) if (mb.gameObject.activeInHierarchy) Sleep(mb);
+			foreach (MonoBehaviour mb in gone) if (mb.m_awoken) Call(mb, "OnDestroy", null, false, false);
+			foreach (Object obj in objs)
 			{
-				List<GameObject> tree = Subtree(go);
-				foreach (GameObject g in tree)
-					if (g.activeInHierarchy) foreach (Component c in g.m_components.ToArray()) if (c is MonoBehaviour mb) Sleep(mb);
-				foreach (GameObject g in tree)
-					foreach (Component c in g.m_components.ToArray()) if (c is MonoBehaviour mb && mb.m_awoken) Call(mb, "OnDestroy", null, false, false);
-				go.transform.m_parent?.m_children.Remove(go.transform);
-				foreach (GameObject g in tree)
-				{
-					foreach (Component c in g.m_components) Kill(c);
-					g.m_destroyed = true;
-					s_objects.Remove(g);
-				}
+				if (obj is GameObject go) go.transform.m_parent?.m_children.Remove(go.transform);
+				else if (obj is Transform) Debug.LogError("Can't destroy Transform component. Destroy the GameObject instead.");
+				else if (obj is Component comp) { comp.gameObject.m_components.Remove(comp); Kill(comp); }
+				else obj.m_destroyed = true;
 			}
-			else if (obj is Transform) Debug.LogError("Can't destroy Transform component. Destroy the GameObject instead.");
-			else if (obj is Component comp)
+			foreach (GameObject g in tree)
 			{
-				if (comp is MonoBehaviour mb)
-				{
-					if (comp.gameObject.activeInHierarchy) Sleep(mb);
-					if (mb.m_awoken) Call(mb, "OnDestroy", null, false, false);
-				}
-				comp.gameObject.m_components.Remove(comp);
-				Kill(comp);
+				foreach (Component c in g.m_components) Kill(c);
+				g.m_destroyed = true;
+				s_objects.Remove(g);
 			}
-			else obj.m_destroyed = true;
 		}
 
 		static void Kill(Component c)
@@ -304,8 +296,8 @@ namespace UnityEngine
 			else if (y is IEnumerator e && !(y is CustomYieldInstruction)) c.m_wait = StartCoroutine(c.m_owner, e, null);
 		}
 
-		internal static void AddInvoke(MonoBehaviour owner, string name, float time, float repeat) =>
-			s_invokes.Add(new Invocation { owner = owner, name = name, due = Time.s_time + time, repeat = repeat });
+		internal static void AddInvoke(MonoBehaviour owner, string name, float time) =>
+			s_invokes.Add(new Invocation { owner = owner, name = name, due = Time.s_time + time });
 
 		// ---- Instantiate ----
 
@@ -330,7 +322,7 @@ namespace UnityEngine
 
 		static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
 		{
-			GameObject go = new GameObject(src.name, true) { tag = src.tag, layer = src.layer };
+			GameObject go = new GameObject(src.name) { tag = src.tag };
 			go.m_activeSelf = src.m_activeSelf;
 			map[src] = go;
 			Transform st = src.transform, t = go.transform;
@@ -438,12 +430,10 @@ namespace UnityEngine
 		static int s_frame;
 
 		public static float deltaTime => s_delta;
-		public static float smoothDeltaTime => s_delta;
 		public static float unscaledDeltaTime => s_unscaledDelta;
 		public static float time => (float)s_time;
 		public static float unscaledTime => (float)s_unscaledTime;
 		public static float realtimeSinceStartup => (float)s_unscaledTime;
-		public static float timeSinceLevelLoad => (float)s_time;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float fixedTime => (float)(Math.Floor(s_time / fixedDeltaTime + 1e-6) * fixedDeltaTime);
 		public static int frameCount => s_frame;
@@ -478,9 +468,6 @@ namespace UnityEngine
 		public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
 		public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
 		public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-		public static bool anyKey => s_held.Count > 0;
-		public static bool anyKeyDown => s_down.Count > 0;
-		public static int touchCount => 0;
 
 		internal static void Press(KeyCode key, bool pressed)
 		{
@@ -544,24 +531,4 @@ namespace UnityEngine
 		public void Reset() { }
 	}
 
-	public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		readonly double m_until;
-		public WaitForSecondsRealtime(float time) { m_until = Time.s_unscaledTime + time; }
-		public override bool keepWaiting => Time.s_unscaledTime < m_until;
-	}
-
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> m_predicate;
-		public WaitUntil(Func<bool> predicate) { m_predicate = predicate; }
-		public override bool keepWaiting => !m_predicate();
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> m_predicate;
-		public WaitWhile(Func<bool> predicate) { m_predicate = predicate; }
-		public override bool keepWaiting => m_predicate();
-	}
 }

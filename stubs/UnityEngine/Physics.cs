@@ -12,19 +12,15 @@ namespace UnityEngine
 		public Vector3 angularVelocity { get; set; }
 		public bool useGravity { get; set; } = true;
 		public bool isKinematic { get; set; }
-		public bool detectCollisions { get; set; } = true;
 		public float mass { get; set; } = 1;
 		public float drag { get; set; }
 		public float angularDrag { get; set; } = 0.05f;
-		public float maxAngularVelocity { get; set; } = 7;
-		internal bool m_sleeping;
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
 		{
 			if (isKinematic) return;
-			m_sleeping = false;
 			switch (mode)
 			{
 				case ForceMode.Force: velocity += force / mass * Time.deltaTime; break;
@@ -33,25 +29,13 @@ namespace UnityEngine
 				default: velocity += force; break;
 			}
 		}
-		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
-		{
-			if (isKinematic) return;
-			float k = mode == ForceMode.Force ? Time.deltaTime / mass : mode == ForceMode.Acceleration ? Time.deltaTime : mode == ForceMode.Impulse ? 1 / mass : 1;
-			angularVelocity += torque * k;
-		}
-		public void MovePosition(Vector3 p) => position = p;
-		public void MoveRotation(Quaternion r) => rotation = r;
-		public void Sleep() { m_sleeping = true; velocity = angularVelocity = Vector3.zero; }
-		public void WakeUp() => m_sleeping = false;
-		public bool IsSleeping() => m_sleeping;
 
 		internal void Integrate(float dt)
 		{
-			if (isKinematic || m_sleeping || dt <= 0) return;
+			if (isKinematic || dt <= 0) return;
 			if (useGravity) velocity += Physics.gravity * dt;
 			if (drag > 0) velocity *= Math.Max(0, 1 - drag * dt);
 			if (angularDrag > 0) angularVelocity *= Math.Max(0, 1 - angularDrag * dt);
-			angularVelocity = Vector3.ClampMagnitude(angularVelocity, maxAngularVelocity);
 			transform.position += velocity * dt;
 			float w = angularVelocity.magnitude;
 			if (w > 0) transform.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, angularVelocity) * transform.rotation;
@@ -88,7 +72,7 @@ namespace UnityEngine
 	{
 		public Vector3 center { get; set; }
 		public float radius { get; set; } = 0.5f;
-		float worldRadius { get { Vector3 s = transform.lossyScale; return radius * Mathf.Max(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z)); } }
+		float worldRadius { get { Vector3 s = transform.lossyScale; return radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))); } }
 		public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.one * worldRadius * 2);
 		public override Vector3 ClosestPoint(Vector3 p)
 		{
@@ -105,26 +89,17 @@ namespace UnityEngine
 	public struct ContactPoint
 	{
 		internal Vector3 m_point, m_normal;
-		internal Collider m_this, m_other;
 		public Vector3 point => m_point;
 		public Vector3 normal => m_normal;
-		public Collider thisCollider => m_this;
-		public Collider otherCollider => m_other;
 	}
 
 	public class Collision
 	{
 		internal ContactPoint[] m_contacts;
 		internal Collider m_collider;
-		internal Vector3 m_relativeVelocity;
 		public Collider collider => m_collider;
 		public GameObject gameObject => m_collider.gameObject;
-		public Transform transform => m_collider.transform;
-		public Rigidbody rigidbody => m_collider.attachedRigidbody;
-		public Vector3 relativeVelocity => m_relativeVelocity;
 		public ContactPoint[] contacts => m_contacts;
-		public int contactCount => m_contacts.Length;
-		public ContactPoint GetContact(int index) => m_contacts[index];
 	}
 
 	public static class Physics
@@ -155,7 +130,7 @@ namespace UnityEngine
 				for (int j = i + 1; j < colliders.Count; j++)
 				{
 					Collider a = colliders[i], b = colliders[j];
-					if (!a.Overlaps(b) || a.attachedRigidbody is Rigidbody ra && !ra.detectCollisions || b.attachedRigidbody is Rigidbody rb2 && !rb2.detectCollisions) continue;
+					if (!a.Overlaps(b)) continue;
 					var key = a.m_id < b.m_id ? (a, b) : (b, a);
 					now.Add(key);
 					if (!s_touching.ContainsKey(key)) { s_touching[key] = a.isTrigger || b.isTrigger; Begin(key.Item1, key.Item2, s_touching[key]); }
@@ -167,7 +142,6 @@ namespace UnityEngine
 				Collider a = pair.Key.Item1, b = pair.Key.Item2;
 				if (Object.IsNull(a) || Object.IsNull(b) || !a.enabled || !b.enabled) continue;
 				if (pair.Value) { Send(a, "OnTriggerExit", b); Send(b, "OnTriggerExit", a); }
-				else { Send(a, "OnCollisionExit", Contact(a, b)); Send(b, "OnCollisionExit", Contact(b, a)); }
 			}
 		}
 
@@ -181,9 +155,8 @@ namespace UnityEngine
 		static Collision Contact(Collider self, Collider other)
 		{
 			Vector3 p = other.ClosestPoint(self.bounds.center);
-			Vector3 v1 = self.attachedRigidbody?.velocity ?? Vector3.zero, v2 = other.attachedRigidbody?.velocity ?? Vector3.zero;
-			ContactPoint cp = new ContactPoint { m_point = p, m_normal = (self.bounds.center - p).normalized, m_this = self, m_other = other };
-			return new Collision { m_collider = other, m_contacts = new[] { cp }, m_relativeVelocity = v2 - v1 };
+			ContactPoint cp = new ContactPoint { m_point = p, m_normal = (self.bounds.center - p).normalized };
+			return new Collision { m_collider = other, m_contacts = new[] { cp } };
 		}
 
 		static void Send(Collider to, string message, object arg)

@@ -4,21 +4,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public struct Resolution
-	{
-		public int width, height, refreshRate;
-	}
-
 	public static class Screen
 	{
 		public static int width { get; private set; } = 1280;
 		public static int height { get; private set; } = 720;
-		public static bool fullScreen { get; set; } = true;
-		public static float dpi => 320;
-		public static int sleepTimeout { get; set; }
-		/// <summary>The device's native display (1280 x 720).</summary>
-		public static Resolution currentResolution => new Resolution { width = 1280, height = 720, refreshRate = 60 };
-		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; fullScreen = fullscreen; }
+		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
 	}
 
 	public class Camera : Behaviour
@@ -27,10 +17,7 @@ namespace UnityEngine
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000;
 		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
 		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0);
-		public int pixelWidth => Screen.width;
-		public int pixelHeight => Screen.height;
 		public float aspect => (float)Screen.width / Screen.height;
 		public static Camera main
 		{
@@ -45,20 +32,10 @@ namespace UnityEngine
 		/// <summary>Pinhole projection: x, y in pixels from the bottom left, z the distance in front of the camera.</summary>
 		public Vector3 WorldToScreenPoint(Vector3 p)
 		{
-			Vector3 v = WorldToViewportPoint(p);
-			return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
-		}
-		public Vector3 WorldToViewportPoint(Vector3 p)
-		{
 			Vector3 l = Quaternion.Inverse(transform.rotation) * (p - transform.position);
-			float h = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * l.z;
-			return h == 0 ? new Vector3(0.5f, 0.5f, 0) : new Vector3(0.5f + l.x / (h * aspect) * 0.5f, 0.5f + l.y / h * 0.5f, l.z);
-		}
-		public Vector3 ScreenToWorldPoint(Vector3 s)
-		{
-			float h = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * s.z;
-			Vector3 l = new Vector3((s.x / Screen.width - 0.5f) * 2 * h * aspect, (s.y / Screen.height - 0.5f) * 2 * h, s.z);
-			return transform.position + transform.rotation * l;
+			float h = (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * l.z;
+			return h == 0 ? new Vector3(Screen.width / 2f, Screen.height / 2f, 0)
+				: new Vector3((0.5f + l.x / (h * aspect) * 0.5f) * Screen.width, (0.5f + l.y / h * 0.5f) * Screen.height, l.z);
 		}
 	}
 
@@ -81,7 +58,6 @@ namespace UnityEngine
 		public Texture GetTexture(string prop) => m_props.TryGetValue(prop, out object v) ? v as Texture : null;
 		public void SetFloat(string prop, float f) => m_props[prop] = f;
 		public float GetFloat(string prop) => m_props.TryGetValue(prop, out object v) && v is float f ? f : 0;
-		public bool HasProperty(string prop) => m_props.ContainsKey(prop);
 		internal override Object CloneAsset() => new Material(this) { name = name + "(Clone)" };
 	}
 
@@ -97,14 +73,13 @@ namespace UnityEngine
 			get { return m_materials.Length > 0 ? m_materials[0] : null; }
 			set { if (m_materials.Length == 0) m_materials = new Material[1]; m_materials[0] = value; m_instanced = false; }
 		}
-		public Material[] sharedMaterials { get { return (Material[])m_materials.Clone(); } set { m_materials = (Material[])value.Clone(); m_instanced = false; } }
 		/// <summary>Like Unity, the first use makes this renderer's own copy of its shared materials.</summary>
 		public Material material
 		{
 			get { Instance(); return m_materials.Length > 0 ? m_materials[0] : null; }
 			set { sharedMaterial = value; m_instanced = true; }
 		}
-		public Material[] materials { get { Instance(); return (Material[])m_materials.Clone(); } set { sharedMaterials = value; m_instanced = true; } }
+		public Material[] materials { get { Instance(); return (Material[])m_materials.Clone(); } set { m_materials = (Material[])value.Clone(); m_instanced = true; } }
 		void Instance()
 		{
 			if (m_instanced) return;
@@ -117,72 +92,41 @@ namespace UnityEngine
 
 	public class MeshRenderer : Renderer { }
 
-	public class SkinnedMeshRenderer : Renderer
-	{
-		public Mesh sharedMesh { get; set; }
-	}
+	public class SkinnedMeshRenderer : Renderer { }
 
 	public class Mesh : Object
 	{
 		public Vector3[] vertices { get; set; } = new Vector3[0];
-		public int[] triangles { get; set; } = new int[0];
-		public Color[] colors { get; set; } = new Color[0];
 		public Color32[] colors32 { get; set; } = new Color32[0];
-		public int vertexCount => vertices.Length;
 	}
 
 	public class MeshFilter : Component
 	{
-		Mesh m_mesh;
-		public Mesh sharedMesh { get; set; }
-		/// <summary>Like Unity, the first use makes this filter's own copy of its shared mesh.</summary>
-		public Mesh mesh
-		{
-			get
-			{
-				if (m_mesh == null)
-				{
-					Mesh s = sharedMesh ?? new Mesh();
-					m_mesh = new Mesh { name = s.name + " Instance", vertices = (Vector3[])s.vertices.Clone(), triangles = (int[])s.triangles.Clone(), colors = (Color[])s.colors.Clone(), colors32 = (Color32[])s.colors32.Clone() };
-					sharedMesh = m_mesh;
-				}
-				return m_mesh;
-			}
-			set { m_mesh = sharedMesh = value; }
-		}
+		public Mesh mesh { get; set; } = new Mesh();
 	}
 
 	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
 
 	public class Texture : Object
 	{
 		public virtual int width { get; protected set; }
 		public virtual int height { get; protected set; }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode { get; set; }
 	}
 
 	/// <summary>A blank texture holding its pixels in memory (white until set).</summary>
 	public class Texture2D : Texture
 	{
 		Color[] m_pixels;
-		public TextureFormat format { get; }
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
 			this.width = width;
 			this.height = height;
-			this.format = format;
 			m_pixels = new Color[width * height];
 			Array.Fill(m_pixels, Color.white);
 		}
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) m_pixels[y * width + x] = c; }
 		public Color GetPixel(int x, int y) => m_pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
-		public void SetPixels(Color[] colors) => Array.Copy(colors, m_pixels, Math.Min(colors.Length, m_pixels.Length));
-		public Color[] GetPixels() => (Color[])m_pixels.Clone();
-		public void Resize(int w, int h) { width = w; height = h; m_pixels = new Color[w * h]; }
 		public void Apply() { } // Unity uploads the pixels to the GPU here; nothing is drawn in the stand-in.
 		internal override Object CloneAsset() { Texture2D t = (Texture2D)base.CloneAsset(); t.m_pixels = (Color[])m_pixels.Clone(); return t; }
 	}
@@ -191,7 +135,6 @@ namespace UnityEngine
 	{
 		public string text { get; set; } = "";
 		public Color color { get; set; } = Color.white;
-		public int fontSize { get; set; }
 	}
 
 	public class GUIStyle

@@ -6,15 +6,10 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
 
 	public static class Application
 	{
 		public static bool isPlaying => true;
-		public static bool isEditor => false;
-		public static RuntimePlatform platform => RuntimePlatform.Android;
-		public static string version => "1.0";
-		public static int targetFrameRate { get; set; } = -1;
 		public static string persistentDataPath => Path.Combine(Path.GetTempPath(), "unity-standin");
 		public static void OpenURL(string url)
 		{
@@ -27,12 +22,10 @@ namespace UnityEngine
 	{
 		public static void Log(object message) => Console.WriteLine(message);
 		public static void Log(object message, Object context) => Log(message);
-		public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
 		public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
 		public static void LogWarning(object message, Object context) => LogWarning(message);
 		public static void LogError(object message) => Console.WriteLine("Error: " + message);
 		public static void LogError(object message, Object context) => LogError(message);
-		public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
 		public static void LogException(Exception exception) => Console.WriteLine("Exception: " + exception);
 	}
 
@@ -53,9 +46,8 @@ namespace UnityEngine
 
 	public class TextAsset : Object
 	{
-		public TextAsset(string text) { this.text = text; bytes = System.Text.Encoding.UTF8.GetBytes(text); }
+		public TextAsset(string text) { this.text = text; }
 		public string text { get; }
-		public byte[] bytes { get; }
 	}
 
 	/// <summary>Loads text files under AppContext.BaseDirectory/Resources (as TextAsset, extension dropped) and the objects the host registered.</summary>
@@ -92,7 +84,6 @@ namespace UnityEngine
 			return found.Where(o => o != null).ToArray();
 		}
 
-		public static void UnloadAsset(Object asset) { foreach (var p in s_files.Where(p => p.Value == asset).ToList()) s_files.Remove(p.Key); }
 		public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
 
 		static Object As(Object o, Type type) => type.IsInstanceOfType(o) ? o : o is GameObject go && typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : null;
@@ -106,9 +97,6 @@ namespace UnityEngine
 	public static class SystemInfo
 	{
 		public static string deviceName => "Stand-in Device";
-		public static string deviceModel => "Stand-in Model";
-		public static string deviceUniqueIdentifier => "00000000-0000-0000-0000-000000000000";
-		public static string operatingSystem => "Android OS (engine stand-in)";
 	}
 
 	/// <summary>Every operation of the stand-in is done at once.</summary>
@@ -117,22 +105,18 @@ namespace UnityEngine
 		public bool isDone => true;
 		public float progress => 1;
 		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 	}
 
 	/// <summary>There is no network: a request finishes at once with an error and no texture.</summary>
-	public class WWW : CustomYieldInstruction, IDisposable
+	public class WWW : CustomYieldInstruction
 	{
 		public WWW(string url) { this.url = url; }
 		public string url { get; }
 		public bool isDone => true;
 		public float progress => 1;
 		public string error => "Cannot resolve destination host (no network in the engine stand-in)";
-		public string text => "";
-		public byte[] bytes => new byte[0];
 		public Texture2D texture => null;
 		public override bool keepWaiting => false;
-		public void Dispose() { }
 	}
 
 	public class AndroidJavaException : Exception
@@ -141,7 +125,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>The Java side of a device with no other apps installed: the activity, its package manager and an empty package list.</summary>
-	public class AndroidJavaObject : IDisposable
+	public class AndroidJavaObject
 	{
 		readonly string m_class;
 		public AndroidJavaObject(string className, params object[] args) { m_class = className; }
@@ -149,8 +133,6 @@ namespace UnityEngine
 		public ReturnType Call<ReturnType>(string methodName, params object[] args) => (ReturnType)Answer(m_class + "." + methodName, args);
 		public FieldType Get<FieldType>(string fieldName) => (FieldType)Answer(m_class + "." + fieldName, null);
 		public FieldType GetStatic<FieldType>(string fieldName) => (FieldType)Answer(m_class + "." + fieldName, null);
-		public void Dispose() { }
-
 		static object Answer(string member, object[] args)
 		{
 			switch (member)
@@ -181,7 +163,6 @@ namespace UnityEngine.SceneManagement
 	public struct Scene
 	{
 		public string name { get; internal set; }
-		public bool isLoaded => IsValid();
 		public bool IsValid() => name != null && SceneManager.s_loaded.Contains(name);
 		public override string ToString() => name;
 	}
@@ -191,15 +172,12 @@ namespace UnityEngine.SceneManagement
 	{
 		internal static readonly List<string> s_loaded = new List<string>();
 		static string s_active;
-		public static event Action<Scene, LoadSceneMode> sceneLoaded;
-		public static int sceneCount => s_loaded.Count;
 		static SceneManager() { Reset(); }
 
 		internal static void Reset()
 		{
 			s_loaded.Clear();
 			s_loaded.Add(s_active = "Main");
-			sceneLoaded = null;
 		}
 
 		public static Scene GetActiveScene() => new Scene { name = s_active };
@@ -220,16 +198,10 @@ namespace UnityEngine.SceneManagement
 				s_active = name;
 			}
 			if (!s_loaded.Contains(name)) s_loaded.Add(name);
-			sceneLoaded?.Invoke(new Scene { name = name }, mode);
 		}
 		public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode = LoadSceneMode.Single)
 		{
 			LoadScene(name, mode);
-			return new AsyncOperation();
-		}
-		public static AsyncOperation UnloadSceneAsync(string name)
-		{
-			s_loaded.Remove(name);
 			return new AsyncOperation();
 		}
 	}
@@ -238,26 +210,13 @@ namespace UnityEngine.SceneManagement
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
 
 	[Serializable]
 	public class UnityEvent
 	{
 		readonly List<UnityAction> m_calls = new List<UnityAction>();
 		public void AddListener(UnityAction call) => m_calls.Add(call);
-		public void RemoveListener(UnityAction call) => m_calls.Remove(call);
-		public void RemoveAllListeners() => m_calls.Clear();
 		public void Invoke() { foreach (UnityAction a in m_calls.ToArray()) a(); }
-	}
-
-	[Serializable]
-	public class UnityEvent<T0>
-	{
-		readonly List<UnityAction<T0>> m_calls = new List<UnityAction<T0>>();
-		public void AddListener(UnityAction<T0> call) => m_calls.Add(call);
-		public void RemoveListener(UnityAction<T0> call) => m_calls.Remove(call);
-		public void RemoveAllListeners() => m_calls.Clear();
-		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in m_calls.ToArray()) a(arg0); }
 	}
 }
 
@@ -268,15 +227,12 @@ namespace UnityEngine.Advertisements
 	public class ShowOptions
 	{
 		public Action<ShowResult> resultCallback { get; set; }
-		public string gamerSid { get; set; }
 	}
 
 	/// <summary>An ads service that is initialized and ready, and reports every ad watched to the end.</summary>
 	public static class Advertisement
 	{
-		public static bool isSupported => true;
 		public static bool isInitialized => true;
-		public static bool isShowing => false;
 		public static void Initialize(string gameId, bool testMode = false) { } // already initialized
 		public static bool IsReady(string placementId = null) => true;
 		public static void Show(string placementId = null, ShowOptions options = null) => options?.resultCallback?.Invoke(ShowResult.Finished);
