@@ -42,7 +42,7 @@ public static class TeamTestData
 public class TeamModelViewTests : IDisposable
 {
 	public TeamModelViewTests() => EngineHost.Reset();
-	public void Dispose() => EngineHost.Reset();
+	public void Dispose() { Assert.Empty(EngineHost.Exceptions); EngineHost.Reset(); }
 
 	static UISprite S(GameObject parent = null) => C<UISprite>(parent);
 	static UISprite[] Ss(int count, GameObject parent = null) => Array.ConvertAll(new int[count], i => S(parent));

@@ -8,18 +8,18 @@ using static TeamTestData;
 public class TeamViewsTests : IDisposable
 {
 	public TeamViewsTests() => EngineHost.Reset();
-	public void Dispose() => EngineHost.Reset();
+	public void Dispose() { Assert.Empty(EngineHost.Exceptions); EngineHost.Reset(); }
 
 	static bool InAction(MainMenu3DPlayerView p) => F<bool>(p, "m_isInAction");
 
 	[Fact]
 	public void FormationPassingAndSwap()
 	{
-		// The player placeholder, an eleven (9 injured), the team view.
+		// Player placeholder, an eleven (9 injured), the team view.
 		GameObject model = Go(null), plinth = Go(model);
 		Animation animation = model.AddComponent<Animation>();
 		foreach (string clip in "idle_06 injured_idle jog_08 overHand_throw_01 catch_stomach_01 pass_short_01-RF_WZ lobpass_01 run_01_08 wave tiredZZZ_idle stretches squats warmup_jump".Split(' '))
-			animation.AddClip(new AnimationClip(), clip);
+			animation.AddClip(new AnimationClip { name = clip }, clip);
 		Add<MainMenu3DPlayerView>(model, ("m_plinth", Add<Plinth>(plinth, ("m_renderer", plinth.AddComponent<MeshRenderer>()))),
 			("m_bodyRendererLOD1", C<SkinnedMeshRenderer>(model)), ("m_fitnessStateAnimation", animation),
 			("m_goalie_gloves", Go(model)), ("m_bipTransform", Go(model).transform), ("m_handTransform", Go(model).transform));
@@ -42,7 +42,6 @@ public class TeamViewsTests : IDisposable
 		Assert.True(Vector3.Distance(ball.position, players[0].transform.position) > 0.3f);
 		Assert.True(EngineHost.RunUntil(() => Array.Exists(players[1..], InAction), 4f) && !InAction(players[9]));
 
-		// A swap: each ends on the other's plinth with the other slot's kit.
 		var (a, b) = (players[1], players[10]);
 		bool finished = false;
 		view.GetComponent<KitAssigner>().StartCoroutine(view.SwapPlayers(1, 10, () => finished = true));

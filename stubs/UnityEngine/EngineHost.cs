@@ -364,19 +364,25 @@ namespace UnityEngine
 			if (from is Animation a) ((Animation)to).CopyClips(a);
 		}
 
+		// What Unity serializes: plain values, engine objects (by reference), [Serializable] classes, arrays and lists of those.
+		static bool Serializable(Type t, bool engine) => t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType || engine
+			|| typeof(Object).IsAssignableFrom(t) || (t.Attributes & TypeAttributes.Serializable) != 0 && !t.IsAbstract && t.GetConstructor(All & ~BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) != null
+			|| (t.IsArray || IsList(t)) && Serializable(t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0], engine);
+		static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
+
 		static object CopyValue(object v, Type type, Dictionary<Object, Object> map, int depth, bool engine, out bool copied)
 		{
-			copied = true;
-			if (v == null || v is string || type.IsPrimitive || type.IsEnum) return v;
+			copied = depth < 7 && Serializable(type, engine);
+			if (!copied || v == null || v is string || type.IsPrimitive || type.IsEnum) return v;
 			if (v is Object o) return map.TryGetValue(o, out Object c) ? c : o;
 			if (v is Array arr)
 			{
-				Type et = type.GetElementType() ?? typeof(object);
+				Type et = type.GetElementType();
 				Array n = Array.CreateInstance(et, arr.Length);
 				for (int i = 0; i < arr.Length; i++) n.SetValue(CopyValue(arr.GetValue(i), et, map, depth, engine, out _), i);
 				return n;
 			}
-			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+			if (IsList(type))
 			{
 				Type et = type.GetGenericArguments()[0];
 				IList n = (IList)Activator.CreateInstance(type);
@@ -384,14 +390,9 @@ namespace UnityEngine
 				return n;
 			}
 			if (type.IsValueType || engine) return v;
-			if ((type.Attributes & TypeAttributes.Serializable) != 0 && depth < 7 && type.GetConstructor(Type.EmptyTypes) != null)
-			{
-				object n = Activator.CreateInstance(type);
-				CopyFields(v, n, map, depth + 1);
-				return n;
-			}
-			copied = false;
-			return null;
+			object copy = Activator.CreateInstance(type, true);
+			CopyFields(v, copy, map, depth + 1);
+			return copy;
 		}
 
 		// ---- fields ----

@@ -130,7 +130,7 @@ namespace UnityEngine
 				for (int j = i + 1; j < colliders.Count; j++)
 				{
 					Collider a = colliders[i], b = colliders[j];
-					if (!a.Overlaps(b)) continue;
+					if (!a.Overlaps(b) || a.attachedRigidbody is Rigidbody body && body == b.attachedRigidbody) continue;
 					var key = a.m_id < b.m_id ? (a, b) : (b, a);
 					now.Add(key);
 					if (!s_touching.ContainsKey(key)) { s_touching[key] = a.isTrigger || b.isTrigger; Begin(key.Item1, key.Item2, s_touching[key]); }
