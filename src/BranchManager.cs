@@ -1,3 +1,4 @@
+// Holds a stand-in of the referral-link service: no link service is reachable, so the link is written to the log.
 using UnityEngine;
 
 /// <summary>

@@ -1,3 +1,4 @@
+// Holds a stand-in of the device's share sheet: no app to share with is installed, so the sheet closes at once.
 using System;
 using System.Collections;
 using System.IO;

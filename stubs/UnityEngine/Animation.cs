@@ -1,16 +1,12 @@
 // Plain stand-in of the Unity engine: legacy Animation with named clips and states (times advance each frame; no pose is applied), AnimationCurve.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-
 	public class AnimationClip : Object
 	{
 		public float length { get; set; } = 1;
-		public WrapMode wrapMode { get; set; }
 	}
 
 	public class AnimationState
@@ -19,32 +15,26 @@ namespace UnityEngine
 		public string name { get; internal set; }
 		public bool enabled { get; set; }
 		public float time { get; set; }
-		public float speed { get; set; } = 1;
-		public int layer { get; set; }
-		public WrapMode wrapMode { get; set; }
 		public float length => clip.length;
 		public float normalizedTime { get { return length > 0 ? time / length : 0; } set { time = value * length; } }
 	}
 
-	public class Animation : Behaviour, IEnumerable
+	public class Animation : Behaviour
 	{
 		readonly List<AnimationState> m_states = new List<AnimationState>();
 		public AnimationClip clip { get; set; }
-		public WrapMode wrapMode { get; set; }
 		public bool isPlaying => m_states.Exists(s => s.enabled);
 		public AnimationState this[string name] => m_states.Find(s => s.name == name);
-		public IEnumerator GetEnumerator() => m_states.GetEnumerator();
 
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			m_states.RemoveAll(s => s.name == newName);
-			m_states.Add(new AnimationState { clip = clip, name = newName, wrapMode = clip.wrapMode });
+			m_states.Add(new AnimationState { clip = clip, name = newName });
 			if (this.clip == null) this.clip = clip;
 		}
 		public AnimationClip GetClip(string name) => this[name]?.clip;
 		public bool IsPlaying(string name) => this[name]?.enabled == true;
 
-		public bool Play() => clip != null && Play(m_states.Find(s => s.clip == clip)?.name ?? "");
 		public bool Play(string name)
 		{
 			AnimationState state = this[name];
@@ -57,7 +47,6 @@ namespace UnityEngine
 		/// <summary>Fades are not blended: the named clip plays at once, the others stop.</summary>
 		public void CrossFade(string name, float fadeLength = 0.3f) => Play(name);
 		public void Stop() { foreach (AnimationState s in m_states) { s.enabled = false; s.time = 0; } }
-		public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0; } }
 		/// <summary>Unity applies the states' current poses to the bones here; the stand-in has no bones, the states keep their times.</summary>
 		public void Sample() { }
 
@@ -66,11 +55,8 @@ namespace UnityEngine
 			foreach (AnimationState s in m_states)
 			{
 				if (!s.enabled) continue;
-				s.time += dt * s.speed;
-				WrapMode w = s.wrapMode != WrapMode.Default ? s.wrapMode : wrapMode;
-				if (s.time < s.length || w == WrapMode.ClampForever) continue;
-				if (w == WrapMode.Loop || w == WrapMode.PingPong) s.time = Mathf.Repeat(s.time, s.length);
-				else { s.enabled = false; s.time = 0; }
+				s.time += dt;
+				if (s.time >= s.length) { s.enabled = false; s.time = 0; }
 			}
 		}
 
@@ -78,7 +64,7 @@ namespace UnityEngine
 		{
 			m_states.Clear();
 			foreach (AnimationState s in from.m_states)
-				m_states.Add(new AnimationState { clip = s.clip, name = s.name, wrapMode = s.wrapMode, speed = s.speed, layer = s.layer });
+				m_states.Add(new AnimationState { clip = s.clip, name = s.name });
 		}
 	}
 
@@ -93,9 +79,12 @@ namespace UnityEngine
 	public class AnimationCurve
 	{
 		Keyframe[] m_keys;
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+		public AnimationCurve(params Keyframe[] keys)
+		{
+			m_keys = (Keyframe[])keys.Clone();
+			Array.Sort(m_keys, (a, b) => a.time.CompareTo(b.time));
+		}
 		public AnimationCurve() : this(new Keyframe[0]) { }
-		public Keyframe[] keys { get { return (Keyframe[])m_keys.Clone(); } set { m_keys = (Keyframe[])value.Clone(); Array.Sort(m_keys, (a, b) => a.time.CompareTo(b.time)); } }
 		public int length => m_keys.Length;
 		public Keyframe this[int index] => m_keys[index];
 		public float Evaluate(float time)

@@ -148,7 +148,7 @@ namespace UnityEngine
 			try
 			{
 				object r = m.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, args, CultureInfo.InvariantCulture);
-				if (startCoroutine && r is IEnumerator e) StartCoroutine(mb, e, null);
+				if (startCoroutine && r is IEnumerator e) StartCoroutine(mb, e);
 				return r;
 			}
 			catch (Exception ex)
@@ -263,7 +263,7 @@ namespace UnityEngine
 
 		// ---- coroutines and invokes ----
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null) return null;
 			if (!owner.gameObject.activeInHierarchy)
@@ -271,7 +271,7 @@ namespace UnityEngine
 				Debug.LogError($"Coroutine couldn't be started because the the game object '{owner.name}' is inactive!");
 				return null;
 			}
-			Coroutine c = new Coroutine { m_owner = owner, m_routine = routine, m_methodName = methodName };
+			Coroutine c = new Coroutine { m_owner = owner, m_routine = routine };
 			s_coroutines.Add(c);
 			Advance(c);
 			return c;
@@ -293,7 +293,7 @@ namespace UnityEngine
 			c.m_until = 0;
 			c.m_wait = y;
 			if (y is WaitForSeconds w) c.m_until = Time.s_time + w.m_seconds;
-			else if (y is IEnumerator e && !(y is CustomYieldInstruction)) c.m_wait = StartCoroutine(c.m_owner, e, null);
+			else if (y is IEnumerator e && !(y is CustomYieldInstruction)) c.m_wait = StartCoroutine(c.m_owner, e);
 		}
 
 		internal static void AddInvoke(MonoBehaviour owner, string name, float time) =>
@@ -433,7 +433,6 @@ namespace UnityEngine
 		public static float deltaTime => s_delta;
 		public static float unscaledDeltaTime => s_unscaledDelta;
 		public static float time => (float)s_time;
-		public static float unscaledTime => (float)s_unscaledTime;
 		public static float realtimeSinceStartup => (float)s_unscaledTime;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float fixedTime => (float)(Math.Floor(s_time / fixedDeltaTime + 1e-6) * fixedDeltaTime);
@@ -497,7 +496,6 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour m_owner;
 		internal IEnumerator m_routine;
-		internal string m_methodName;
 		internal bool m_done;
 		internal object m_wait;
 		internal int m_frame;

@@ -23,7 +23,6 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj) => EngineHost.ScheduleDestroy(obj, 0);
 		public static void Destroy(Object obj, float t) => EngineHost.ScheduleDestroy(obj, t);
-		public static void DestroyImmediate(Object obj) => EngineHost.DestroyNow(obj);
 		public static void DontDestroyOnLoad(Object obj)
 		{
 			GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
@@ -39,8 +38,6 @@ namespace UnityEngine
 
 		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 		public static Object FindObjectOfType(Type type) { foreach (Object o in EngineHost.FindAll(type)) return o; return null; }
-		public static T[] FindObjectsOfType<T>() where T : Object { List<T> l = new List<T>(); foreach (Object o in EngineHost.FindAll(typeof(T))) l.Add((T)o); return l.ToArray(); }
-		public static Object[] FindObjectsOfType(Type type) => new List<Object>(EngineHost.FindAll(type)).ToArray();
 
 		// Copy of a non-scene object (material, texture, clip ...) for Instantiate.
 		internal virtual Object CloneAsset()
@@ -81,10 +78,8 @@ namespace UnityEngine
 		public bool CompareTag(string t) => tag == t;
 
 		public T AddComponent<T>() where T : Component => (T)EngineHost.Add(this, typeof(T), null);
-		public Component AddComponent(Type type) => EngineHost.Add(this, type, null);
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 		public Component GetComponent(Type type) { foreach (Component c in m_components) if (type.IsInstanceOfType(c)) return c; return null; }
-		public T[] GetComponents<T>() { List<T> l = new List<T>(); foreach (Component c in m_components) if (c is T t) l.Add(t); return l.ToArray(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { T[] all = GetComponentsInChildren<T>(includeInactive); return all.Length > 0 ? all[0] : default; }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
@@ -112,7 +107,6 @@ namespace UnityEngine
 		public bool CompareTag(string t) => m_gameObject.CompareTag(t);
 		public T GetComponent<T>() => m_gameObject.GetComponent<T>();
 		public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
-		public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>() => m_gameObject.GetComponentInParent<T>();
@@ -133,19 +127,13 @@ namespace UnityEngine
 	{
 		[NonSerialized] internal bool m_awoken, m_started;
 
-		public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine, null);
-		public Coroutine StartCoroutine(string methodName, object value = null) =>
-			EngineHost.StartCoroutine(this, EngineHost.Call(this, methodName, value, value != null, false) as IEnumerator, methodName);
+		public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine);
 		public void StopCoroutine(IEnumerator routine) => EngineHost.StopCoroutines(c => c.m_routine == routine);
 		public void StopCoroutine(Coroutine routine) => EngineHost.StopCoroutines(c => c == routine);
-		public void StopCoroutine(string methodName) => EngineHost.StopCoroutines(c => c.m_owner == this && c.m_methodName == methodName);
 		public void StopAllCoroutines() => EngineHost.StopCoroutines(c => c.m_owner == this);
 
 		public void Invoke(string methodName, float time) => EngineHost.AddInvoke(this, methodName, time);
-		public void CancelInvoke() => EngineHost.s_invokes.RemoveAll(i => i.owner == this);
 		public void CancelInvoke(string methodName) => EngineHost.s_invokes.RemoveAll(i => i.owner == this && i.name == methodName);
-		public bool IsInvoking() => EngineHost.s_invokes.Exists(i => i.owner == this);
-		public bool IsInvoking(string methodName) => EngineHost.s_invokes.Exists(i => i.owner == this && i.name == methodName);
 
 		public static void print(object message) => Debug.Log(message);
 	}
@@ -162,7 +150,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
 		public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value.normalized; } }
 		public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
-		public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } set { m_localRotation = Quaternion.Euler(value); } }
 
 		public Vector3 position
 		{
@@ -174,7 +161,6 @@ namespace UnityEngine
 			get { return m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation; }
 			set { m_localRotation = (m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value).normalized; }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale => m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale);
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 		public Vector3 right => rotation * Vector3.right;
@@ -230,7 +216,6 @@ namespace UnityEngine
 			Vector3 local = m_localPosition + m_localRotation * Vector3.Scale(m_localScale, p);
 			return m_parent == null ? local : m_parent.TransformPoint(local);
 		}
-		public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			if (m_parent != null) p = m_parent.InverseTransformPoint(p);
@@ -238,13 +223,6 @@ namespace UnityEngine
 			return new Vector3(Div(v.x, m_localScale.x), Div(v.y, m_localScale.y), Div(v.z, m_localScale.z));
 		}
 
-		public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-		public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-		{
-			Vector3 d = worldPosition - position;
-			if (d != Vector3.zero) rotation = Quaternion.LookRotation(d, worldUp);
-		}
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }

@@ -4,35 +4,21 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
 
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity { get; set; }
 		public Vector3 angularVelocity { get; set; }
 		public bool useGravity { get; set; } = true;
-		public bool isKinematic { get; set; }
-		public float mass { get; set; } = 1;
 		public float drag { get; set; }
 		public float angularDrag { get; set; } = 0.05f;
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
-		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-		{
-			if (isKinematic) return;
-			switch (mode)
-			{
-				case ForceMode.Force: velocity += force / mass * Time.deltaTime; break;
-				case ForceMode.Acceleration: velocity += force * Time.deltaTime; break;
-				case ForceMode.Impulse: velocity += force / mass; break;
-				default: velocity += force; break;
-			}
-		}
 
 		internal void Integrate(float dt)
 		{
-			if (isKinematic || dt <= 0) return;
+			if (dt <= 0) return;
 			if (useGravity) velocity += Physics.gravity * dt;
 			if (drag > 0) velocity *= Math.Max(0, 1 - drag * dt);
 			if (angularDrag > 0) angularVelocity *= Math.Max(0, 1 - angularDrag * dt);
@@ -88,9 +74,8 @@ namespace UnityEngine
 
 	public struct ContactPoint
 	{
-		internal Vector3 m_point, m_normal;
+		internal Vector3 m_point;
 		public Vector3 point => m_point;
-		public Vector3 normal => m_normal;
 	}
 
 	public class Collision
@@ -155,7 +140,7 @@ namespace UnityEngine
 		static Collision Contact(Collider self, Collider other)
 		{
 			Vector3 p = other.ClosestPoint(self.bounds.center);
-			ContactPoint cp = new ContactPoint { m_point = p, m_normal = (self.bounds.center - p).normalized };
+			ContactPoint cp = new ContactPoint { m_point = p };
 			return new Collision { m_collider = other, m_contacts = new[] { cp } };
 		}
 

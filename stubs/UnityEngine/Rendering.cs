@@ -16,18 +16,8 @@ namespace UnityEngine
 		public float fieldOfView { get; set; } = 60;
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000;
-		public float depth { get; set; }
 		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0);
 		public float aspect => (float)Screen.width / Screen.height;
-		public static Camera main
-		{
-			get
-			{
-				foreach (GameObject go in EngineHost.s_objects)
-					if (go.activeInHierarchy && go.CompareTag("MainCamera") && go.GetComponent<Camera>() is Camera c && c.enabled) return c;
-				return null;
-			}
-		}
 
 		/// <summary>Pinhole projection: x, y in pixels from the bottom left, z the distance in front of the camera.</summary>
 		public Vector3 WorldToScreenPoint(Vector3 p)
@@ -47,9 +37,8 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		readonly Dictionary<string, object> m_props = new Dictionary<string, object>();
-		public Shader shader { get; set; }
-		public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
-		public Material(Material source) { name = source.name; shader = source.shader; foreach (var p in source.m_props) m_props[p.Key] = p.Value; }
+		public Material(Shader shader) { name = shader?.name ?? ""; }
+		public Material(Material source) { name = source.name; foreach (var p in source.m_props) m_props[p.Key] = p.Value; }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public void SetColor(string prop, Color c) => m_props[prop] = c;
@@ -79,7 +68,6 @@ namespace UnityEngine
 			get { Instance(); return m_materials.Length > 0 ? m_materials[0] : null; }
 			set { sharedMaterial = value; m_instanced = true; }
 		}
-		public Material[] materials { get { Instance(); return (Material[])m_materials.Clone(); } set { m_materials = (Material[])value.Clone(); m_instanced = true; } }
 		void Instance()
 		{
 			if (m_instanced) return;
@@ -126,7 +114,6 @@ namespace UnityEngine
 			Array.Fill(m_pixels, Color.white);
 		}
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) m_pixels[y * width + x] = c; }
-		public Color GetPixel(int x, int y) => m_pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
 		public void Apply() { } // Unity uploads the pixels to the GPU here; nothing is drawn in the stand-in.
 		internal override Object CloneAsset() { Texture2D t = (Texture2D)base.CloneAsset(); t.m_pixels = (Color[])m_pixels.Clone(); return t; }
 	}

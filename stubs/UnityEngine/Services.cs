@@ -58,7 +58,6 @@ namespace UnityEngine
 
 		internal static void Reset() => s_files.Clear();
 
-		public static Object Load(string path) => Load(path, typeof(Object));
 		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 		public static Object Load(string path, Type type)
 		{
@@ -103,8 +102,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone => true;
-		public float progress => 1;
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	/// <summary>There is no network: a request finishes at once with an error and no texture.</summary>
@@ -113,7 +110,6 @@ namespace UnityEngine
 		public WWW(string url) { this.url = url; }
 		public string url { get; }
 		public bool isDone => true;
-		public float progress => 1;
 		public string error => "Cannot resolve destination host (no network in the engine stand-in)";
 		public Texture2D texture => null;
 		public override bool keepWaiting => false;
@@ -233,7 +229,6 @@ namespace UnityEngine.Advertisements
 	public static class Advertisement
 	{
 		public static bool isInitialized => true;
-		public static void Initialize(string gameId, bool testMode = false) { } // already initialized
 		public static bool IsReady(string placementId = null) => true;
 		public static void Show(string placementId = null, ShowOptions options = null) => options?.resultCallback?.Invoke(ShowResult.Finished);
 		public static void Show(ShowOptions options) => Show(null, options);
