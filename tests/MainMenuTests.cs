@@ -7,7 +7,7 @@ using Xunit;
 using Screens = MainMenuManager.MainMenuScreens;
 
 // Issue 8: the main menu's screens and its options views, built as the menu scene joins them.
-public class MainMenuTests
+public class MainMenuTests : System.IDisposable
 {
 	public MainMenuTests()
 	{
@@ -243,4 +243,5 @@ public class MainMenuTests
 		Click(toggle);
 		Assert.Equal(before, GameData.IsPostEffects);
 	}
+	public void Dispose() { Assert.Empty(EngineHost.Exceptions); }
 }

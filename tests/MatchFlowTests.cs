@@ -26,7 +26,7 @@ public class MatchFlowTests : IDisposable
 		MatchStateController.MatchEventOccured += Record;
 	}
 
-	public void Dispose() => MatchStateController.MatchEventOccured -= Record;
+	public void Dispose() { MatchStateController.MatchEventOccured -= Record; Assert.Empty(EngineHost.Exceptions); }
 
 	void Record(ME matchEvent, float minute, params object[] args) => m_events.Add(matchEvent);
 

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Match-state tester (issue 7): the tester scene fed by MatchStateManager's deck.</summary>
-public class MatchStateTesterTests
+public class MatchStateTesterTests : System.IDisposable
 {
 	/// <summary>MatchChanceOrganizer tables: one chance in each of the five tiers per side.</summary>
 	public static TextAsset Tables(string activeChance, int activeValue, int passiveValue)
@@ -135,4 +135,5 @@ public class MatchStateTesterTests
 			Assert.Equal(colours[(int)players[i].CurrentFitnessState], EngineHost.GetField<UILabel>(row, "m_skillWithFitness").color);
 		}
 	}
+	public void Dispose() { Assert.Empty(EngineHost.Exceptions); }
 }

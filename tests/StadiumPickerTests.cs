@@ -5,7 +5,7 @@ using Xunit;
 using static MainMenuTests;
 
 // Issue 9: the stadium picker over the shipped config, buying and equipping for the active team.
-public class StadiumPickerTests
+public class StadiumPickerTests : System.IDisposable
 {
 	readonly Team m_team;
 	readonly StadiumPickerView m_picker;
@@ -154,4 +154,5 @@ public class StadiumPickerTests
 		Assert.Equal(new[] { false, true, false, false }, Icons("m_equippedIcon"));
 		Assert.Equal(new[] { true, false, false, false }, Icons("m_ownedIcon"));
 	}
+	public void Dispose() { Assert.Empty(EngineHost.Exceptions); }
 }
