@@ -11,8 +11,6 @@ public class ChanceJSONDataList
 	private readonly Dictionary<string, TextAsset> m_files = new Dictionary<string, TextAsset>();
 	private readonly Dictionary<string, JSONObject> m_loaded = new Dictionary<string, JSONObject>();
 
-	public List<string> ChanceNames => new List<string>(m_files.Keys);
-
 	public ChanceJSONDataList(string resourcesFolder)
 	{
 		foreach (TextAsset file in Resources.LoadAll<TextAsset>(resourcesFolder))

@@ -74,9 +74,7 @@ namespace Boomlagoon.JSON
 
 		public string GetString(string key) { JSONValue v = GetValue(key); return v != null ? v.Str : string.Empty; }
 		public double GetNumber(string key) { JSONValue v = GetValue(key); return v != null ? v.Number : double.NaN; }
-		public JSONObject GetObject(string key) { JSONValue v = GetValue(key); return v != null ? v.Obj : null; }
 		public JSONArray GetArray(string key) { JSONValue v = GetValue(key); return v != null ? v.Array : null; }
-		public bool GetBoolean(string key) { JSONValue v = GetValue(key); return v != null && v.Boolean; }
 
 		public IEnumerator<KeyValuePair<string, JSONValue>> GetEnumerator() { return m_values.GetEnumerator(); }
 		IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }

@@ -46,12 +46,6 @@ public abstract class UITweener : MonoBehaviour
 		enabled = true;
 	}
 
-	public void ResetToBeginning()
-	{
-		mFactor = mDirection > 0f ? 0f : 1f;
-		Sample(mFactor);
-	}
-
 	public void Sample(float factor)
 	{
 		OnUpdate(factor);

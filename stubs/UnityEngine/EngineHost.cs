@@ -465,7 +465,6 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) => s_held.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => s_down.Contains(key);
 		public static bool GetKeyUp(KeyCode key) => s_up.Contains(key);
-		public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
 		public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
 		public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 
