@@ -12,7 +12,7 @@ public class FacebookManager : MonoSingleton<FacebookManager>
 	private static readonly List<string> READ_PERMISSIONS = new List<string> { "public_profile", "user_friends" };
 
 	[SerializeField]
-	private string m_appLinkUrl = "https://fb.me/kickoff-app.example";
+	private string m_appLinkUrl = "https://fb.me/example";
 
 	/// <summary>
 	/// The signed-in Facebook user's id; null until a login succeeds.
