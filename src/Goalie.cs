@@ -156,7 +156,7 @@ public class Goalie : MonoBehaviour
 		m_model.transform.parent = transform;
 		m_model.transform.localPosition = Vector3.zero;
 		m_model.transform.localRotation = Quaternion.identity;
-		m_animation = m_model.GetComponentInChildren<Animation>();
+		m_animation = m_model.GetComponentInChildren<Animation>(true);
 		m_model.SetKit(m_kit_texture, m_kit_colour);
 	}
 

@@ -98,9 +98,23 @@ public class FlickShotTests : IDisposable
 	[Fact]
 	public void KeeperDiveThatReachesTheBallSavesIt()
 	{
+		// The keeper's model, found although MatchChanceManager.Start hides the keeper before it loads it.
+		var model = new GameObject("KeeperModel");
+		model.SetActive(false);
+		model.AddComponent<MatchPlayerModel>();
+		Animation clips = model.AddComponent<Animation>();
+		foreach (string clip in new[] { "idle", "gk_dive_low_left", "gk_dive_low_right", "gk_block" })
+		{
+			clips.AddClip(new AnimationClip { name = clip, length = 2f }, clip);
+		}
+		EngineHost.RegisterResource("MatchPlayers/Default", model);
 		PlayUntilShootingWindow();
+		Animation animation = s.Goalie.GetComponentInChildren<Animation>();
+		Assert.True(animation.IsPlaying("idle"));
 		// 1.8 m right of the middle, 0.4 m up, a medium flick: inside the low dive's reach in time.
 		Flick(0.15f, 0.2333f);
+		// The ball goes to the keeper's left (he faces -z).
+		Assert.True(animation.IsPlaying("gk_dive_low_left"));
 		Assert.True(EngineHost.RunUntil(() => s.Ball.CachedRigidBody.velocity.z < 0f, 2f));
 		Assert.InRange(s.Ball.m_transform_reference.position.z, 50f, 52.5f);
 		Assert.InRange(s.Goalie.transform.position.x, 1.4f, 2.2f);
