@@ -175,6 +175,7 @@ public class MatchStateController : MonoSingleton<MatchStateController>
 		if (m_kickOffPending)
 		{
 			m_kickOffPending = false;
+			m_minuteTimer = 0.0f;
 			m_ballZone = PitchZone.Center;
 			RaiseMatchEvent(MatchEvent.KickOff, ActiveTeamScore, PassiveTeamScore, (Action)HandleKickOffStarted);
 		}
@@ -189,8 +190,11 @@ public class MatchStateController : MonoSingleton<MatchStateController>
 			return;
 		}
 		m_ticking = true;
-		m_minuteTimer = 0.0f;
-		RaiseMatchEvent(MatchEvent.Tick, m_secondsPerMinute);
+		// A resume goes on from the part of the minute already played; its Tick carries it.
+		if (MatchEventOccured != null)
+		{
+			MatchEventOccured(MatchEvent.Tick, CurrentMinute + m_minuteTimer / m_secondsPerMinute, m_secondsPerMinute);
+		}
 	}
 
 	void HandleWalkOnEnded()

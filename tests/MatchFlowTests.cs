@@ -15,8 +15,9 @@ public class MatchFlowTests : IDisposable
 	MatchChanceScene.Objects m_chance;
 	GameObject[] m_panels;
 	GameObject m_squad, m_replay, m_firework;
-	UILabel m_banner;
-	UIButton m_close;
+	UILabel m_banner, m_clock;
+	UIButton m_close, m_tactics;
+	float m_tickMinute;
 	TextMesh m_score;
 	MatchCardView[] m_cards;
 
@@ -28,7 +29,11 @@ public class MatchFlowTests : IDisposable
 
 	public void Dispose() { MatchStateController.MatchEventOccured -= Record; Assert.Empty(EngineHost.Exceptions); }
 
-	void Record(ME matchEvent, float minute, params object[] args) => m_events.Add(matchEvent);
+	void Record(ME matchEvent, float minute, params object[] args)
+	{
+		m_events.Add(matchEvent);
+		if (matchEvent == ME.Tick) m_tickMinute = minute;
+	}
 
 	static T Add<T>(string name, params (string, object)[] fields) where T : Component => EngineHost.AddComponent<T>(new GameObject(name), fields);
 
@@ -55,10 +60,10 @@ public class MatchFlowTests : IDisposable
 		m_squad = G("Squad");
 		(m_replay = G("Replay")).SetActive(false);
 		Add<MatchChanceViewManager>("ViewManager", ("m_panelGOs", m_panels), ("m_stateView", G("State")),
-			("m_matchTimeView", Add<MatchTimeView>("Clock", ("m_timeLabel", Label()))),
+			("m_matchTimeView", Add<MatchTimeView>("Clock", ("m_timeLabel", m_clock = Label()))),
 			("m_scoreboardVideoView", Add<ScoreboardVideoView>("Video", ("m_contents", m_replay), ("m_videoSprite", Add<UISprite>("Clip")),
 				("m_playerNameLabel", Label()), ("m_shotSpeedLabel", Label()), ("m_scoreLabel", Label()), ("m_duration", 1f))),
-			("m_tacticsButtonObject", Add<UIButton>("Tactics").gameObject), ("m_shootingPlayerView", Add<ShootingPlayerView>("Shooter")),
+			("m_tacticsButtonObject", (m_tactics = Add<UIButton>("Tactics")).gameObject), ("m_shootingPlayerView", Add<ShootingPlayerView>("Shooter")),
 			("m_squadView", Add<InGameSquadView>("SquadView", ("m_contents", m_squad), ("m_grid", Add<UIGrid>("Rows")),
 				("m_rowTemplate", Label()), ("m_timerLabel", Label()), ("m_closeButton", m_close = Add<UIButton>("Close")), ("m_timeLimit", 1f))),
 			("m_blobPlayers", G("Blobs")), ("m_cooldownSprite", Add<UISprite>("Cooldown")),
@@ -150,6 +155,29 @@ public class MatchFlowTests : IDisposable
 		Assert.True(Run(() => m_events.Contains(ME.MatchResolved)));
 		Assert.True(m_controller.ActiveTeamScore > m_controller.PassiveTeamScore);
 		Assert.True(m_firework.activeSelf);
+	}
+
+	[Fact]
+	public void TacticsOpenedMidMinuteHoldTheClockAndTheResumeGoesOnFromIt()
+	{
+		BuildMatch();
+		// Seconds shown, from "MM:SS".
+		int Seconds() => int.Parse(m_clock.text.Substring(3));
+		Assert.True(Run(() => m_controller.CurrentMinute >= 1 && m_tactics.isEnabled && Seconds() >= 20 && Seconds() <= 40));
+		m_tactics.OnClick();
+		EngineHost.Step();
+		Assert.True(m_squad.activeSelf);
+		string paused = m_clock.text;
+		EngineHost.Run(0.3f);
+		Assert.Equal(paused, m_clock.text);
+
+		m_close.OnClick();
+		Assert.Equal(paused, m_clock.text);
+		// The resume's Tick carries the minute and the part of it already played (one frame is 4 match seconds).
+		Assert.Equal(int.Parse(paused.Substring(0, 2)), (int)m_tickMinute);
+		Assert.InRange((m_tickMinute % 1f) * 60f, int.Parse(paused.Substring(3)) - 4f, int.Parse(paused.Substring(3)) + 1f);
+		EngineHost.Step();
+		Assert.True(string.CompareOrdinal(m_clock.text, paused) > 0);
 	}
 
 	[Fact]
