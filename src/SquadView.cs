@@ -3,12 +3,13 @@ using UnityEngine;
 
 /// <summary>
 /// The squad list: one SquadEntryView row per player of the active team, in squad order. Dropping
-/// a row on another swaps the two players' places in the team.
+/// a row on another swaps the two players' places in the team, and the team screen's 3D team follows.
 /// </summary>
 public class SquadView : MonoBehaviour
 {
 	[SerializeField] GameObject m_entryTemplate;
 	[SerializeField] UIGrid m_grid;
+	[SerializeField] PlayerModelTeamView m_playerModelTeamView;
 
 	List<SquadEntryView> m_entries = new List<SquadEntryView>();
 
@@ -78,7 +79,19 @@ public class SquadView : MonoBehaviour
 		{
 			return;
 		}
-		team.SwapPlayers(team.Players.IndexOf(item.GetComponent<SquadEntryView>().Player), team.Players.IndexOf(target.GetComponent<SquadEntryView>().Player));
+		int index1 = team.Players.IndexOf(item.GetComponent<SquadEntryView>().Player);
+		int index2 = team.Players.IndexOf(target.GetComponent<SquadEntryView>().Player);
+		team.SwapPlayers(index1, index2);
 		FormationSort(team.GetCurrentFormationAsArray());
+		// Two of the eleven run to each other's places; a substitute coming in needs new models.
+		// SwapPlayers stops the view's own coroutines, so it runs on this one.
+		if (index1 < Team.MATCH_DAY_PLAYER_COUNT && index2 < Team.MATCH_DAY_PLAYER_COUNT)
+		{
+			StartCoroutine(m_playerModelTeamView.SwapPlayers(index1, index2));
+		}
+		else if (index1 < Team.MATCH_DAY_PLAYER_COUNT || index2 < Team.MATCH_DAY_PLAYER_COUNT)
+		{
+			m_playerModelTeamView.RefreshPlayerModels();
+		}
 	}
 }

@@ -1,18 +1,36 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 /// <summary>
 /// The team screen's player info area, with its own heal-all button shown while a player is not
-/// fully fit.
+/// fully fit. While it shows, the 3D team's plinths show the match-day players' fitness.
 /// </summary>
 public class TeamView : MonoBehaviour
 {
 	[SerializeField] UIButton m_healAllButton;
+	[SerializeField] PlayerModelTeamView m_playerModelTeamView;
 
 	void OnEnable()
 	{
 		if (TeamManager.ActiveTeam != null)
 		{
 			NGUITools.SetActiveSelf(m_healAllButton.gameObject, !TeamManager.ActiveTeam.AreAllPlayersFullyFit);
+			foreach (Player player in TeamManager.ActiveTeam.Players)
+			{
+				player.CurrentFitnessStateChanged += HandlePlayerCurrentFitnessStateChanged;
+			}
+			RefreshPlinths();
+		}
+	}
+
+	void OnDisable()
+	{
+		if (TeamManager.ActiveTeam != null)
+		{
+			foreach (Player player in TeamManager.ActiveTeam.Players)
+			{
+				player.CurrentFitnessStateChanged -= HandlePlayerCurrentFitnessStateChanged;
+			}
 		}
 	}
 
@@ -20,5 +38,24 @@ public class TeamView : MonoBehaviour
 	public void HealAll()
 	{
 		NGUITools.SetActiveSelf(m_healAllButton.gameObject, false);
+	}
+
+	void HandlePlayerCurrentFitnessStateChanged(Player.FitnessState fitnessState)
+	{
+		RefreshPlinths();
+	}
+
+	/// <summary>Models not loaded yet are skipped.</summary>
+	void RefreshPlinths()
+	{
+		List<Player> players = TeamManager.ActiveTeam.MatchDayPlayers;
+		for (int i = 0; i < players.Count; i++)
+		{
+			MainMenu3DPlayerView model = m_playerModelTeamView.GetPlayerModel(i);
+			if (model != null)
+			{
+				model.RefreshView(players[i].CurrentFitnessState);
+			}
+		}
 	}
 }

@@ -35,6 +35,24 @@ public static class TeamTestData
 		return TeamManager.ActiveTeam = MakeTeam("Reds", 50, "4-4-2", players);
 	}
 
+	/// <summary>The team screen's 3D team of the active team, on a registered player placeholder; its Start spawns the eleven.</summary>
+	internal static PlayerModelTeamView Team3D()
+	{
+		GameObject model = Go(null), plinth = Go(model);
+		Animation animation = model.AddComponent<Animation>();
+		foreach (string clip in "idle_06 injured_idle jog_08 overHand_throw_01 catch_stomach_01 pass_short_01-RF_WZ lobpass_01 run_01_08 wave tiredZZZ_idle stretches squats warmup_jump".Split(' '))
+			animation.AddClip(new AnimationClip { name = clip }, clip);
+		Add<MainMenu3DPlayerView>(model, ("m_plinth", Add<Plinth>(plinth, ("m_renderer", plinth.AddComponent<MeshRenderer>()))),
+			("m_bodyRendererLOD1", C<SkinnedMeshRenderer>(model)), ("m_fitnessStateAnimation", animation),
+			("m_goalie_gloves", Go(model)), ("m_bipTransform", Go(model).transform), ("m_handTransform", Go(model).transform));
+		EngineHost.RegisterResource("FrontEndPlayers/player_model", model);
+
+		GameObject root = Go(null);
+		GridPositioner Line(float x, float z) => Add<GridPositioner>(Go(root, "", new Vector3(x, 0, z)), ("cellWidth", 0.5f));
+		return Add<PlayerModelTeamView>(root, ("m_goalKeeperTrans", Go(root, "", new Vector3(1, 0, -1)).transform),
+			("m_defendersGrid", Line(0, 0)), ("m_midfieldersGrid", Line(0, 1)), ("m_forwardsGrid", Line(0.5f, 2)), ("m_kitAssigner", root.AddComponent<KitAssigner>()), ("m_ball", Go(root)));
+	}
+
 	internal static (string, object)[] Labels(GameObject parent, string names) => Array.ConvertAll(names.Split(' '), n => ("m_" + n, (object)C<UILabel>(parent)));
 }
 
@@ -82,7 +100,8 @@ public class TeamModelViewTests : IDisposable
 			("m_statusView", Add<SquadEntryStatusView>(status, [.. Labels(status, "matchesLabel"), ("m_icon", S(status))])), ("m_highlightableText", new[] { C<UILabel>(row) }),
 			("m_fitnessView", Add<FitnessView>(Go(row), ("m_segments", Ss(5, row)))), ("m_bestPositionBackground", Go(row))]);
 		EngineHost.RegisterResource("SquadRow", row);
-		var rows = F<List<SquadEntryView>>(Add<SquadView>(null, ("m_entryTemplate", row), ("m_grid", C<UIGrid>())), "m_entries");
+		var team3D = Team3D();
+		var rows = F<List<SquadEntryView>>(Add<SquadView>(null, ("m_entryTemplate", row), ("m_grid", C<UIGrid>()), ("m_playerModelTeamView", team3D)), "m_entries");
 		EngineHost.Step();
 
 		Assert.Equal(new[] { "GK", "Reds1", "Def", "LB", "21" }, new[] { Text(rows[0], "m_position"), Text(rows[1], "m_name"),
@@ -91,6 +110,21 @@ public class TeamModelViewTests : IDisposable
 		Assert.Equal((false, true, true, "Banned"), (Grey(rows[1]), Grey(rows[2]), Grey(rows[3]), F<UISprite>(F<Component>(rows[3], "m_statusView"), "m_icon").spriteName));
 		rows[1].GetComponent<UIDragDropItemNotify>().StartDragging();
 		Assert.Equal(Color.yellow, F<UISprite>(rows[1], "m_backgroundColor").color);
+
+		// Dropped on another of the eleven: the two 3D players run to each other's places.
+		MainMenu3DPlayerView left = team3D.GetPlayerModel(1), right = team3D.GetPlayerModel(4);
+		Vector3 leftPlace = left.PlayerPlinth.transform.position, rightPlace = right.PlayerPlinth.transform.position;
+		rows[1].GetComponent<UIDragDropItemNotify>().StopDragging(rows[4].gameObject);
+		Assert.Equal(("Reds4", "Reds4"), (team.Players[1].Name, Text(rows[1], "m_name")));
+		Assert.True(EngineHost.RunUntil(() => left.transform.position == rightPlace && right.transform.position == leftPlace, 10f));
+		// Then each wears the kit of his new slot.
+		Assert.True(EngineHost.RunUntil(() => left.BodyRendererLOD1.material.mainTexture?.name == "Kit Reds #5", 1f));
+		Assert.Equal(("Kit Reds #2", right), (right.BodyRendererLOD1.material.mainTexture.name, team3D.GetPlayerModel(1)));
+		// A substitute dropped on one of the eleven: the models are spawned anew.
+		rows[12].GetComponent<UIDragDropItemNotify>().StartDragging();
+		rows[12].GetComponent<UIDragDropItemNotify>().StopDragging(rows[5].gameObject);
+		EngineHost.Step();
+		Assert.True(team3D.HaveModelsBeenLoaded && !right);
 
 		void Tap(int i) => EngineHost.SendMessage(rows[i].gameObject, "OnClick");
 		Tap(3);
