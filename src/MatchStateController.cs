@@ -212,10 +212,15 @@ public class MatchStateController : MonoSingleton<MatchStateController>
 
 	void HandleSquadViewClosed(bool subbed)
 	{
-		// The pre-match tactics close at minute 0; later closes resume through MatchChanceViewManager.
+		// The pre-match tactics close at minute 0 starts the walk-on, a close later in minute 0
+		// resumes here; closes after minute 0 resume through MatchChanceViewManager.
 		if (CurrentMinute == 0 && !m_walkOnShown)
 		{
 			ShowWalkOnPitch();
+		}
+		else if (CurrentMinute == 0)
+		{
+			ResumeMatch();
 		}
 	}
 

@@ -181,6 +181,20 @@ public class MatchFlowTests : IDisposable
 	}
 
 	[Fact]
+	public void TacticsOpenedInMinuteZeroAfterKickOffResumeOnClose()
+	{
+		BuildMatch();
+		Assert.True(Run(() => m_events.Contains(ME.MatchStart) && m_tactics.isEnabled));
+		Assert.Equal(0f, m_controller.CurrentMinute);
+		m_tactics.OnClick();
+		EngineHost.Step();
+		Assert.True(m_squad.activeSelf);
+		m_close.OnClick();
+		Assert.True(Run(() => m_tickMinute >= 1f));
+		Assert.True(Run(() => m_events.Contains(ME.MatchResolved)));
+	}
+
+	[Fact]
 	public void HeavyInjuryAndSecondBookingOfAnActivePlayerOpenTheTactics()
 	{
 		BuildMatch();
