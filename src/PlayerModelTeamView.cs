@@ -266,6 +266,7 @@ public class PlayerModelTeamView : MonoBehaviour
 		MainMenu3DPlayerView giantPlayerView = PlayerManager.LoadFrontEndPlayer( p.PlayerModelID );
 		// StartPassingBall reads this to put injured players back into the injured animation.
 		giantPlayerView.ShouldPlayedInjuredAnim = p.IsInjured;
+		giantPlayerView.RefreshView(p.CurrentFitnessState);
 		m_3DPlayerViews.Add ( giantPlayerView );
 		return giantPlayerView;
 	}

@@ -45,9 +45,13 @@ public class TeamView : MonoBehaviour
 		RefreshPlinths();
 	}
 
-	/// <summary>Models not loaded yet are skipped.</summary>
+	/// <summary>Left alone until the models have loaded; each model shows its fitness as it spawns.</summary>
 	void RefreshPlinths()
 	{
+		if (!m_playerModelTeamView.HaveModelsBeenLoaded)
+		{
+			return;
+		}
 		List<Player> players = TeamManager.ActiveTeam.MatchDayPlayers;
 		for (int i = 0; i < players.Count; i++)
 		{

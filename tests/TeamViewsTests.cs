@@ -37,15 +37,20 @@ public class TeamViewsTests : IDisposable
 	{
 		Team team = ActiveTeam();
 		team.Players[3].CurrentFitnessState = Player.FitnessState.Tired;
-		// The team screen shows its fitness view once the 3D team is loaded.
+		// As at launch, the team screen shows its fitness view in the frame the 3D team is created; nothing is logged.
 		var team3D = Team3D();
-		EngineHost.Step();
 		Color Plinth(int i) => F<Renderer>(team3D.GetPlayerModel(i).PlayerPlinth, "m_renderer").material.color;
 		// The plinth shows its player's fitness colour.
 		bool Shows(int i) => Plinth(i) == F<Color[]>(team3D.GetPlayerModel(i).PlayerPlinth, "m_fitnessColors")[(int)team.Players[i].CurrentFitnessState];
 		UIButton heal = C<UIButton>(), share = C<UIButton>(), teamHeal = C<UIButton>();
+		System.IO.TextWriter stdout = Console.Out, log = new System.IO.StringWriter();
+		Console.SetOut(log);
 		Add<MainMenuManager>(null, ("m_loadingTime", C<UILabel>()), ("m_fitnessView", Add<TeamView>(null, ("m_healAllButton", teamHeal), ("m_playerModelTeamView", team3D))));
-		Assert.True(Shows(0) && Shows(3) && Plinth(0) != Plinth(3));
+		EngineHost.Step();
+		Console.SetOut(stdout);
+		Assert.DoesNotContain("Player Model", log.ToString());
+		for (int i = 0; i < 11; i++) Assert.True(Shows(i));
+		Assert.NotEqual(Plinth(0), Plinth(3));
 		Add<NativeShareManager>(null);
 		Add<MatchDayTeamView>(null, ("m_healAllPlayersButton", heal), ("m_shareTeamScreenshotButton", share), ("m_inviteFriendsButton", C<UIButton>()));
 		EngineHost.Step();
