@@ -375,6 +375,9 @@ public class MainMenu3DPlayerView : MonoBehaviour
 		yield return new WaitForSeconds(
 			UnityEngine.Random.Range(5.0f, 100.0f)
 		);
+
+		// Then the state's own clip, which hands back to idle when it ends.
+		StartCoroutine(PlayFitnessAnimation(state));
 	}
 
 	/// <summary>
@@ -433,7 +436,7 @@ public class MainMenu3DPlayerView : MonoBehaviour
 			if (delta > turningDuration)
 			{
 				m_cachedTransform.rotation = endRotation;
-				FadeToAnimation(m_actionAnims[PlayerAction.PassBall], 0.1f);
+				FadeToAnimation(m_actionAnims[PlayerAction.TrapBall], 0.1f);
 				break;
 			}
 			else
@@ -562,6 +565,7 @@ public class MainMenu3DPlayerView : MonoBehaviour
 							animStr = m_actionAnims[PlayerAction.CatchBall];
 							break;
 						case Action.Wave:
+							animStr = m_actionAnims[PlayerAction.Wave];
 							break;
 						case Action.Pass:
 							animStr = m_actionAnims[lobbing ? PlayerAction.LobbingPassBall : PlayerAction.PassBall];

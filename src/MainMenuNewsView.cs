@@ -100,5 +100,9 @@ public class MainMenuNewsView : MonoBehaviour
                 taskSuccessful(!t.IsFaulted && !t.IsCanceled);
             }
         }
+        else if (taskSuccessful != null)
+        {
+            taskSuccessful(false);
+        }
     }
 }

@@ -26,7 +26,7 @@ public class MatchChanceView : MonoBehaviour
 		m_letterBoxView.PushIn();
 	}
 
-	void OnDisable()
+	void OnDestroy()
 	{
 		FlickControlSystemTom.Instance.m_OnShootEnabled -= HandleShotEnabled;
 		MatchChanceManager.Instance.MatchChanceStarted -= Reset;

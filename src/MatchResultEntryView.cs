@@ -73,7 +73,8 @@ public class MatchResultEntryView : MonoBehaviour
 
 		// Dates and times.
 
-		DateTime parsedDateTime = matchResult.CreatedAt.Value;
+		// The server keeps universal time; the player reads his own.
+		DateTime parsedDateTime = matchResult.CreatedAt.Value.ToLocalTime();
 		m_dateMatchPlayed.text = parsedDateTime.ToString("dd / MM / yy",
 			CultureInfo.CurrentCulture.DateTimeFormat);
 		m_timeMatchPlayed.text = parsedDateTime.ToString("HH:mm",

@@ -21,7 +21,8 @@ public class PlayerDropDrag : UIDragDropItem
 			// The target takes the position this item had when the drag began, so the two swap
 			// places.
 			surface.transform.position = m_originalPos;
-			m_collider.enabled = true;
 		}
+		m_collider.enabled = true;
+		base.OnDragDropRelease (surface);
 	}
 }

@@ -184,14 +184,14 @@ public class StadiumPickerView : MonoBehaviour {
     /// Handles the equip button clicked.
     /// </summary>
     private void HandleEquipButtonClicked() {
-        EquipStadium();
+        EquipStadium(CurrentStadiumView);
     }
 
     /// <summary>
     /// Equips the stadium.
     /// </summary>
-    private void EquipStadium() {
-        TeamManager.ActiveTeam.CurrentStadiumID = CurrentStadiumView.Model.Reference;
+    private void EquipStadium(StadiumView stadiumView) {
+        TeamManager.ActiveTeam.CurrentStadiumID = stadiumView.Model.Reference;
         for ( int i = 0; i < m_stadiumViews.Count; i++ ) {
             m_stadiumViews[i].CheckEquipped();
         }
@@ -215,7 +215,9 @@ public class StadiumPickerView : MonoBehaviour {
                 // Unlocked is checked again when the popup is answered.
                 if ( accepted && CurrentStadiumView.Unlocked ) {
                     // Attempt to purchase....
-                    // On server confirmation...
+                    // On server confirmation... The reply is for this panel, even if another is
+                    // centred by then.
+                    StadiumView stadiumView = CurrentStadiumView;
                     GenericStatusLabel.Show( "Contacting store", true, false, 0f );
                     StartCoroutine(
                         MonoSingleton<ParseManager>.Instance.BuyItem(
@@ -229,21 +231,21 @@ public class StadiumPickerView : MonoBehaviour {
                                 // equipped straight away, and SetUpgradeElements then hides the
                                 // buy buttons.
                                 if ( isPurchaseSuccessful ) {
-                                    CurrentStadiumView.SetPurchased();
+                                    stadiumView.SetPurchased();
                                     RefreshBanners();
-                                    EquipStadium();
+                                    EquipStadium(stadiumView);
                                     SetUpgradeElements();
                                     GenericStatusLabel.Show("Purchase successful", true, false, 1.0f);
                                     switch (currencyType) {
                                         case GameData.CurrencyType.Coins:
                                             FacebookManager.LogCreditSpend(
-                                                CurrentStadiumView.Model.CoinCost,
-                                                CurrentStadiumView.Model.CoinTransactionID);
+                                                stadiumView.Model.CoinCost,
+                                                stadiumView.Model.CoinTransactionID);
                                             break;
                                         case GameData.CurrencyType.Diamonds:
                                             FacebookManager.LogCreditSpend(
-                                                CurrentStadiumView.Model.DiamondCost,
-                                                CurrentStadiumView.Model.DiamondTransactionID);
+                                                stadiumView.Model.DiamondCost,
+                                                stadiumView.Model.DiamondTransactionID);
                                             break;
                                     }
                                 } 
@@ -280,14 +282,17 @@ public class StadiumPickerView : MonoBehaviour {
             TeamManager.ActiveTeam.CurrentStadiumID = m_stadiumViews[0].Model.Reference;
         }
 
-        // Unlocking reads the Purchased flag of the required stadium. A requirement that sorts
-        // after the stadium needing it is only marked as owned later in this same loop.
+        // Unlocking reads the Purchased flag of the required stadium, so every owned stadium is
+        // marked first.
         foreach ( var stadiumView in m_stadiumViews ) {
 
             // Check if purchased
             if ( TeamManager.ActiveTeam.Inventory.Contains(stadiumView.Model.Reference) ) {
                 stadiumView.SetPurchased();
             }
+        }
+
+        foreach ( var stadiumView in m_stadiumViews ) {
 
             // Check unlocked
             stadiumView.CheckUnlock();

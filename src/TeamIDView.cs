@@ -24,6 +24,7 @@ public class TeamIDView : MonoBehaviour
 
     Vector2 m_originalStarSize;
     Vector2 m_originalBadgeSize;
+    Team m_activeTeam;
 
     void Start()
     {
@@ -32,6 +33,7 @@ public class TeamIDView : MonoBehaviour
             if ( m_teamID == TeamManager.TeamID.Player )
             {
                 TeamManager.ActiveTeamChanged += HandleActiveTeamChanged;
+                m_activeTeam = TeamManager.ActiveTeam;
                 TeamManager.ActiveTeam.TeamNameChanged += HandleActiveTeamNameChanged;
                 TeamManager.ActiveTeam.TeamBadgeChanged += HandleActiveTeamBadgeChanged;
             }
@@ -54,9 +56,9 @@ public class TeamIDView : MonoBehaviour
             if( m_teamID == TeamManager.TeamID.Player )
             {
                 TeamManager.ActiveTeamChanged -= HandleActiveTeamChanged;
-                if( TeamManager.ActiveTeam != null ) {
-                    TeamManager.ActiveTeam.TeamNameChanged -= HandleActiveTeamNameChanged;
-                    TeamManager.ActiveTeam.TeamBadgeChanged -= HandleActiveTeamBadgeChanged;
+                if( m_activeTeam != null ) {
+                    m_activeTeam.TeamNameChanged -= HandleActiveTeamNameChanged;
+                    m_activeTeam.TeamBadgeChanged -= HandleActiveTeamBadgeChanged;
                 }
             }
             else if ( TeamManager.PassiveTeam != null ) 
@@ -68,8 +70,9 @@ public class TeamIDView : MonoBehaviour
     }
 
     public void Init( Team t ) {
-        // StartCoroutine does not run on an inactive object, so Init does nothing while hidden.
-        if( gameObject.activeInHierarchy ) {
+        // StartCoroutine does not run on an inactive object, so Init does nothing while hidden,
+        // and nothing without a team.
+        if( t != null && gameObject.activeInHierarchy ) {
             StartCoroutine(ProcessInit(t));
         }
     }
@@ -197,9 +200,12 @@ public class TeamIDView : MonoBehaviour
 
     void HandleActiveTeamChanged()
     {
-        // This subscribes to the new active team so its name and badge changes still reach this
-        // view.
+        // This moves from the old active team to the new one so only its name and badge changes
+        // reach this view.
         if ( m_teamID == TeamManager.TeamID.Player ) {
+            m_activeTeam.TeamNameChanged -= HandleActiveTeamNameChanged;
+            m_activeTeam.TeamBadgeChanged -= HandleActiveTeamBadgeChanged;
+            m_activeTeam = TeamManager.ActiveTeam;
             TeamManager.ActiveTeam.TeamNameChanged += HandleActiveTeamNameChanged;
             TeamManager.ActiveTeam.TeamBadgeChanged += HandleActiveTeamBadgeChanged;
         }

@@ -151,7 +151,7 @@ public class EngineJobsTests
 		drag.StopDragging(other);
 		Near(new Vector3(1, 0, 0), item.transform.position);
 		Near(new Vector3(9, 0, 0), other.transform.position);
-		Assert.False(collider.enabled);
+		Assert.True(collider.enabled);
 
 		drag.StartDragging();
 		drag.StopDragging(view);

@@ -183,7 +183,6 @@ public class MainMenuTests : System.IDisposable
 	[Fact]
 	public void NewsViewShowsTheStoredNewsOrTheFailure()
 	{
-		Add<ParseManager>("ParseManager");
 		GameObject container = new GameObject("NewsContainer");
 		container.SetActive(false);
 		GameObject viewObject = new GameObject("News");
@@ -193,6 +192,12 @@ public class MainMenuTests : System.IDisposable
 		UILabel status = EngineHost.GetField<UILabel>(view, "m_newsFetchStatus");
 		GameObject spinner = EngineHost.GetField<GameObject>(view, "m_spinner");
 
+		// Before the Parse manager is up, and then with no news stored, the failure shows.
+		viewObject.SetActive(true);
+		Assert.True(EngineHost.RunUntil(() => !spinner.activeSelf, 2f));
+		Assert.Equal("Failed to retrieve news", status.text);
+		Add<ParseManager>("ParseManager");
+		viewObject.SetActive(false);
 		viewObject.SetActive(true);
 		Assert.True(EngineHost.RunUntil(() => !spinner.activeSelf, 2f));
 		Assert.Equal("Failed to retrieve news", status.text);

@@ -99,8 +99,12 @@ public class MatchChanceTests : IDisposable
 		MatchChanceScene.Objects s = MatchChanceScene.Build();
 		var letterbox = EngineHost.AddComponent<LetterboxView>(new GameObject("Letterbox"),
 			("m_top_bar", new GameObject("Top").AddComponent<TweenPosition>()), ("m_bottom_bar", new GameObject("Bottom").AddComponent<TweenPosition>()));
-		EngineHost.AddComponent<MatchChanceView>(new GameObject("MatchChanceView"), ("m_letterBoxView", letterbox));
+		GameObject chanceView = new GameObject("MatchChanceView");
+		EngineHost.AddComponent<MatchChanceView>(chanceView, ("m_letterBoxView", letterbox));
 		EngineHost.Step();
+		// Hidden and shown again before the chance: the letterbox still follows it.
+		chanceView.SetActive(false);
+		chanceView.SetActive(true);
 		JSONObject data = ShippedChance();
 		s.Manager.ImportMatchChance(data);
 		Assert.Equal(CHANCE, s.Manager.m_chance_name);

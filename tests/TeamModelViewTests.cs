@@ -35,17 +35,22 @@ public static class TeamTestData
 		return TeamManager.ActiveTeam = MakeTeam("Reds", 50, "4-4-2", players);
 	}
 
-	/// <summary>The team screen's 3D team of the active team, on a registered player placeholder; its Start spawns the eleven.</summary>
-	internal static PlayerModelTeamView Team3D()
+	/// <summary>A 3D player with every clip the views play, under the given parent.</summary>
+	internal static MainMenu3DPlayerView Model(GameObject parent = null)
 	{
-		GameObject model = Go(null), plinth = Go(model);
+		GameObject model = Go(parent), plinth = Go(model);
 		Animation animation = model.AddComponent<Animation>();
 		foreach (string clip in "idle_06 injured_idle jog_08 overHand_throw_01 catch_stomach_01 pass_short_01-RF_WZ lobpass_01 run_01_08 wave tiredZZZ_idle stretches squats warmup_jump".Split(' '))
 			animation.AddClip(new AnimationClip { name = clip }, clip);
-		Add<MainMenu3DPlayerView>(model, ("m_plinth", Add<Plinth>(plinth, ("m_renderer", plinth.AddComponent<MeshRenderer>()))),
+		return Add<MainMenu3DPlayerView>(model, ("m_plinth", Add<Plinth>(plinth, ("m_renderer", plinth.AddComponent<MeshRenderer>()))),
 			("m_bodyRendererLOD1", C<SkinnedMeshRenderer>(model)), ("m_fitnessStateAnimation", animation),
 			("m_goalie_gloves", Go(model)), ("m_bipTransform", Go(model).transform), ("m_handTransform", Go(model).transform));
-		EngineHost.RegisterResource("FrontEndPlayers/player_model", model);
+	}
+
+	/// <summary>The team screen's 3D team of the active team, on a registered player placeholder; its Start spawns the eleven.</summary>
+	internal static PlayerModelTeamView Team3D()
+	{
+		EngineHost.RegisterResource("FrontEndPlayers/player_model", Model().gameObject);
 
 		GameObject root = Go(null);
 		GridPositioner Line(float x, float z) => Add<GridPositioner>(Go(root, "", new Vector3(x, 0, z)), ("cellWidth", 0.5f));
@@ -60,7 +65,13 @@ public static class TeamTestData
 public class TeamModelViewTests : IDisposable
 {
 	public TeamModelViewTests() => EngineHost.Reset();
-	public void Dispose() { Assert.Empty(EngineHost.Exceptions); EngineHost.Reset(); }
+	public void Dispose()
+	{
+		Environment.SetEnvironmentVariable("TZ", null);
+		TimeZoneInfo.ClearCachedData();
+		Assert.Empty(EngineHost.Exceptions);
+		EngineHost.Reset();
+	}
 
 	static UISprite S(GameObject parent = null) => C<UISprite>(parent);
 	static UISprite[] Ss(int count, GameObject parent = null) => Array.ConvertAll(new int[count], i => S(parent));
@@ -156,6 +167,9 @@ public class TeamModelViewTests : IDisposable
 		team.Reputation = 1000;
 		team.TeamBadge = new Team.Badge { m_id = "flag", m_type = Team.BadgeType.Flag };
 		TeamIDView view = TeamID(12);
+		// A passive view set to init on start, with no passive team: it shows nothing and throws nothing.
+		TeamManager.PassiveTeam = null;
+		EngineHost.SetField(TeamID(1), "m_teamID", TeamManager.TeamID.Passive);
 		EngineHost.Run(0.3f);
 
 		var stars = F<UISprite[]>(view, "m_stars");
@@ -171,6 +185,9 @@ public class TeamModelViewTests : IDisposable
 	[Fact]
 	public void ResultEntries()
 	{
+		// A player five and a half hours ahead of universal time reads his own time.
+		Environment.SetEnvironmentVariable("TZ", "Asia/Kolkata");
+		TimeZoneInfo.ClearCachedData();
 		Team us = ActiveTeam(), them = MakeTeam("Blues", 50);
 		var cup = new ParseObject("C") { ["name"] = "Cup" };
 		foreach (var c in new[] { (us, them, 3, 1, "WIN Ladder Reds 3", Color.green), (them, us, 2, 0, "LOSE Cup Blues 2", Color.red), (us, them, 1, 1, "DRAW Ladder Reds 1", Color.black) })
@@ -184,6 +201,7 @@ public class TeamModelViewTests : IDisposable
 			entry.Init(result);
 			Assert.Equal((c.Item5, c.Item6), (string.Join(" ", Text(entry, "m_resultStatus"), Text(entry, "m_competitionName"), Text(F<TeamIDView>(entry, "m_homeTeamIDView"), "m_teamName"),
 				Text(entry, "m_homeScore")), F<UISprite[]>(entry, "m_tintedBackgrounds")[0].color));
+			Assert.Equal(result.CreatedAt.Value.AddMinutes(330).ToString("HH:mm"), Text(entry, "m_timeMatchPlayed"));
 		}
 	}
 

@@ -33,6 +33,23 @@ public class TeamViewsTests : IDisposable
 	}
 
 	[Fact]
+	public void ModelActionsPlayTheirClipsThenTheFitnessOne()
+	{
+		MainMenu3DPlayerView player = Model(Go(null));
+		Animation animation = player.GetComponent<Animation>();
+		player.RefreshView(Player.FitnessState.Fit);
+		EngineHost.Step();
+
+		player.StartAction(MainMenu3DPlayerView.Action.Wave, new Vector3(0, 0, 1), 0, 1);
+		Assert.True(animation.IsPlaying("wave"));
+		EngineHost.Run(1.1f);
+		player.TrapBall(new Vector3(1, 0, 0), 0.2f, 1, 0.5f);
+		Assert.True(EngineHost.RunUntil(() => animation.IsPlaying("run_01_08"), 0.5f));
+		// After the trap and the turn back he idles, then plays his fitness state's clip.
+		Assert.True(EngineHost.RunUntil(() => animation.IsPlaying("squats"), 105f));
+	}
+
+	[Fact]
 	public void MatchDayHealAndShare()
 	{
 		Team team = ActiveTeam();
