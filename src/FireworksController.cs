@@ -66,10 +66,9 @@ public class FireworksController : MonoBehaviour
     /// <returns></returns>
     private FireworksGroup GetFireworksGroup(int upgradeLevel)
     {
-        // The upper clamp bound is Length, not Length - 1, so a level past the last group returns
-        // null. With 3 groups, level 5 gives index 3 and no fireworks. A negative level gives
-        // group 0.
-        int groupIndex = Mathf.Clamp(upgradeLevel, 0, m_fireworksGroups.Length);
+        // A level past the last group gets the last group. With 3 groups, level 5 gives index 2.
+        // A negative level gives group 0.
+        int groupIndex = Mathf.Clamp(upgradeLevel, 0, m_fireworksGroups.Length - 1);
         if (groupIndex < m_fireworksGroups.Length)
         {
             return m_fireworksGroups[groupIndex];

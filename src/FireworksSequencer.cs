@@ -49,11 +49,12 @@ public class FireworksSequencer : MonoBehaviour
 
     #region Monobehaviours
     /// <summary>
-    /// The group index is not reset on enable, so a re-enable replays whichever group was reached
-    /// last.
+    /// Each enable plays the sequence again from its first group.
     /// </summary>
     private void OnEnable()
     {
+        m_currentSequenceGroup = 0;
+        m_sequenceGroupTimer = 0;
         PlaySequenceGroup();
     }
 

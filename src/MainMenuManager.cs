@@ -187,12 +187,13 @@ public class MainMenuManager : MonoSingleton<MainMenuManager>
             DarkTonic.MasterAudio.MasterAudio.SetGroupVolume("MainMenuBGMusic", PlayerPrefs.GetFloat("SoundVolume"));
         }
 
-        TrackSceneLoadTime();
-
+        // Read before TrackSceneLoadTime resets the sign-up mark.
         if (GameData.SignUpToMainMenuStartTime != 0f)
         {
             AnalyticsManager.TrackTiming("SceneLoadingTime", Time.realtimeSinceStartup, "timeToReachMainMenuViaInit", "loadTime");
         }
+
+        TrackSceneLoadTime();
     }
 
     /// <summary>

@@ -97,6 +97,7 @@ public class MainMenuSocialView : MainMenuOptionsMenuEntryView
         {
             AndroidJavaObject appInfo = installedPackages.Call<AndroidJavaObject>("get", i);
             string packageName = appInfo.Get<string>("packageName");
+            appInfo.Dispose();
             if (packageName.CompareTo(package) == 0)
             {
                 return true;

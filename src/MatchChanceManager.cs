@@ -247,7 +247,7 @@ public class MatchChanceManager : MonoBehaviour
 			if (lookTargetList == null)
 			{
 				var targetList = new GameObject("MatchChanceLookTargetList");
-				targetList.AddComponent<MatchChanceLookTargetList>();
+				lookTargetList = targetList.AddComponent<MatchChanceLookTargetList>();
 			}
 		}
 	}

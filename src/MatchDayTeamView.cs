@@ -101,10 +101,9 @@ public class MatchDayTeamView : MonoBehaviour
 
 	void HandleShareTeamScreenshotButton()
 	{
-		m_shareTeamScreenshotButton.isEnabled = false;
-
 		if (NativeShareManager.IsInitialized == true)
 		{
+			m_shareTeamScreenshotButton.isEnabled = false;
 			StartCoroutine(NativeShareManager.Instance.ShareScreenshot(
 				string.Empty ,
 				"werfootball" ,
@@ -118,7 +117,8 @@ public class MatchDayTeamView : MonoBehaviour
 	{
 		if ((TeamManager.IsInitialized == true) && (TeamManager.ActiveTeam != null) && m_healAllPlayersButton)
 		{
-			NGUITools.SetActiveSelf(m_healAllPlayersButton.gameObject , !TeamManager.ActiveTeam.AreAllPlayersFullyFit);
+			NGUITools.SetActiveSelf(m_healAllPlayersButton.gameObject ,
+				!TeamManager.ActiveTeam.AreAllMatchDayPlayersFullyFit && AdvertsReady);
 		}
 	}
 

@@ -94,15 +94,19 @@ public class MatchEventView : MonoBehaviour
 
 	public void HandleMatchEventOccured(MatchStateController.MatchEvent matchEvent, Vector3 position)
 	{
+		// A new message stops the one still showing on the same label.
 		switch (matchEvent)
 		{
 			case MatchStateController.MatchEvent.GoalScored:
+				StopAllCoroutines();
 				StartCoroutine(PopUpUI1("GOAL", position));
 				break;
 			case MatchStateController.MatchEvent.PossessionGained:
+				StopAllCoroutines();
 				StartCoroutine(PopUpUI1("Possession Gained", position));
 				break;
 			case MatchStateController.MatchEvent.PossessionLost:
+				StopAllCoroutines();
 				StartCoroutine(PopUpUI1("Possession Lost", position));
 				break;
 			default:

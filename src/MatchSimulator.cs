@@ -137,7 +137,7 @@ public class MatchSimulator : MonoBehaviour {
         Material material_away = new Material(m_blob_kit_material);
         Material material_ref = new Material (m_blob_kit_material);    
         if (TeamManager.Instance != null) { //This is null for the pitch view editor	       	    
-            material_home.SetColor("_Color", TeamManager.ActiveTeam.KitShortsColor);
+            material_home.SetColor("_Color", TeamManager.ActiveTeam.KitShirtColor);
             material_away.SetColor("_Color", TeamManager.PassiveTeam.KitShirtColor);		     
         } else {		 
             material_home.SetColor("_Color", Color.red);		    

@@ -379,8 +379,9 @@ public class PlayerModelTeamView : MonoBehaviour
 				// is bigger than the ball's radius
 				float d2 = d * d - l * l;
 				// d2 is the squared distance from this player to the pass line. With the default
-				// radius, r2 is 0.0064, so a player 0.05 off the line (d2 = 0.0025) blocks.
-				if (d2 <= r2) 
+				// radius, r2 is 0.0064, so a player 0.05 off the line (d2 = 0.0025) blocks, unless
+				// he stands beyond the receiver.
+				if (d2 <= r2 && l < (position2 - position1).magnitude) 
 				{
 					return true;
 				}
@@ -391,10 +392,10 @@ public class PlayerModelTeamView : MonoBehaviour
 
 	void GetTheNextRandomPlayer() 
 	{
-		// Only non-injured active-team players are candidates. Their TeamIndex is compared with
-		// positions in m_3DPlayerViews.
+		// Only non-injured players of this view's team are candidates. Their TeamIndex is compared
+		// with positions in m_3DPlayerViews.
 		allowedPlayerIndices.Clear ();
-		Team team = TeamManager.ActiveTeam;
+		Team team = (m_teamID == TeamManager.TeamID.Active)?TeamManager.ActiveTeam:TeamManager.PassiveTeam;
 
 		foreach (Player p in team.MatchDayPlayers) 
 		{
@@ -501,10 +502,10 @@ public class PlayerModelTeamView : MonoBehaviour
 					++index;
 				}
 				
-				if (!m_nextNextPlayer.IsRunning && m_currentPlayerIndex != m_nextNextPlayerIndex) 
+				if (!m_nextNextPlayer.IsRunning && m_currentPlayerIndex != m_nextNextPlayerIndex && !m_nextNextPlayer.ShouldPlayedInjuredAnim) 
 				{
 					// Make sure our next player is
-					// 1) currently still, 2) not equal to the player next to him
+					// 1) currently still, 2) not equal to the player next to him, 3) not injured
 					break;
 				}
 				// The index++. Find another

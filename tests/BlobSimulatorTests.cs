@@ -150,7 +150,7 @@ public class BlobSimulatorTests : IDisposable
 	public void BlobsWalkOnThenPlayTheRecordedFramesMirroredInTheFirstHalf()
 	{
 		EngineHost.AddComponent<TeamManager>(new GameObject("TeamManager"));
-		TeamManager.ActiveTeam = new Team { KitShortsColor = Color.green };
+		TeamManager.ActiveTeam = new Team { KitShirtColor = Color.green };
 		TeamManager.PassiveTeam = new Team { KitShirtColor = Color.magenta };
 		BuildScene();
 		Transform container = EngineHost.GetField<GameObject>(m_sim, "m_blobPlayersContainer").transform;

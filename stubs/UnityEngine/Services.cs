@@ -129,6 +129,8 @@ namespace UnityEngine
 		public ReturnType Call<ReturnType>(string methodName, params object[] args) => (ReturnType)Answer(m_class + "." + methodName, args);
 		public FieldType Get<FieldType>(string fieldName) => (FieldType)Answer(m_class + "." + fieldName, null);
 		public FieldType GetStatic<FieldType>(string fieldName) => (FieldType)Answer(m_class + "." + fieldName, null);
+		/// <summary>Unity frees the Java reference here; the stand-in holds none.</summary>
+		public void Dispose() { }
 		static object Answer(string member, object[] args)
 		{
 			switch (member)
