@@ -226,6 +226,9 @@ public class MatchSimulator : MonoBehaviour {
                 if (args.Length == 3)
                     m_phase_starting_callback = args[2] as Action;
 
+                // As for ReKickOff, wandering frames left from the first half must not hold off
+                // the kick-off phase.
+                m_custom_frame_idx = -1;
                 PlaySim();
                 break;
 

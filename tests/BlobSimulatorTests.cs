@@ -175,6 +175,9 @@ public class BlobSimulatorTests : IDisposable
 		Assert.Equal(1, m_matchStarts);
 		AssertBlobsAt(B, mirrored: true);
 
+		// Half time comes while the blobs still wander after a move inside one area.
+		Raise(ME.BallZoneChanged, Zone.CenterTop);
+		EngineHost.Run(0.5f);
 		Raise(ME.HalfTime, 0, 0);
 		Raise(ME.KickOff, 0, 0, (Action)(() => { }));
 		EngineHost.Run(1f);
